@@ -1,0 +1,312 @@
+using System.Management;
+using System.Runtime.CompilerServices;
+using StringTable;
+
+namespace App.HardwareIdentity
+{
+  internal sealed partial class BigIntegerOps
+  {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string GetFirstWmiSerialValue()
+    {
+      // The flag is set after the try block, so a query that throws is not repeated on later
+      // calls. The cache keeps whatever it held before the failure.
+      if (!BigIntegerOps.boardSerialLoaded)
+      {
+        try
+        {
+          string str = string.Empty;
+          string strQuery = StringLookup.iAGT7PZUW(1658);
+          foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
+          {
+            // Stops at the first instance that yields a non-empty value after stripping. If
+            // stripping leaves an empty string, the scan moves on to the next instance.
+            if (str == string.Empty)
+            {
+              try
+              {
+                // The flag property must be present and true, and the value property must be
+                // present. Errors while reading one instance are swallowed so that the other
+                // instances can still be tried.
+                if (instance[StringLookup.iAGT7PZUW(1728)] != null && (bool) instance[StringLookup.iAGT7PZUW(1728)] && instance[StringLookup.iAGT7PZUW(1750)] != null)
+                {
+                  str = instance[StringLookup.iAGT7PZUW(1750)].ToString();
+                  // The stripped text is removed before caching, so every later call sees the same
+                  // normalised value.
+                  str = str.Replace(StringLookup.iAGT7PZUW(1774), "");
+                }
+              }
+              catch
+              {
+              }
+            }
+            else
+              break;
+          }
+          BigIntegerOps.cachedBoardSerial = (object) str;
+        }
+        catch
+        {
+        }
+        BigIntegerOps.boardSerialLoaded = true;
+      }
+      if ((string) BigIntegerOps.cachedBoardSerial == string.Empty)
+        BigIntegerOps.cachedBoardSerial = (object) "";
+      return (string) BigIntegerOps.cachedBoardSerial;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string GetWmiValueWithFallback()
+    {
+      if (!BigIntegerOps.cachedPayloadReady)
+      {
+        try
+        {
+          // The alternate query is tried first. The class scan below runs only when that query
+          // returns an empty string.
+          string str = QueryWmiValueAlternate();
+          if (str.Length == 0)
+          {
+            string strQuery = StringLookup.iAGT7PZUW(1658);
+            foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
+            {
+              if (str == string.Empty)
+              {
+                try
+                {
+                  if (instance[StringLookup.iAGT7PZUW(1728)] != null && (bool) instance[StringLookup.iAGT7PZUW(1728)] && instance[StringLookup.iAGT7PZUW(1750)] != null && instance[StringLookup.iAGT7PZUW(1750)].ToString().Length > 0)
+                  {
+                    // Unlike the first method, this one passes the raw value through a helper
+                    // before stripping. The two methods can therefore cache different strings for
+                    // the same instance.
+                    str = (string) yHdYlvyQXdG8XUojH7Y(instance[StringLookup.iAGT7PZUW(1750)].ToString());
+                    str = str.Replace(StringLookup.iAGT7PZUW(1774), "");
+                  }
+                }
+                catch
+                {
+                }
+              }
+              else
+                break;
+            }
+          }
+          BigIntegerOps.cachedPayload = str;
+        }
+        catch
+        {
+        }
+        // Marked ready even when the try block fails, so the value is computed at most once per
+        // process.
+        BigIntegerOps.cachedPayloadReady = true;
+      }
+      if ((string) BigIntegerOps.cachedPayload == string.Empty)
+        BigIntegerOps.cachedPayload = "";
+      return (string) BigIntegerOps.cachedPayload;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string GetRegistryDerivedValue()
+    {
+      if (!BigIntegerOps.cachedChecksumReady)
+      {
+        try
+        {
+          // Two parts joined by one separator. For example, parts "A" and "B" give "A", then the
+          // separator, then "B". If either call throws, nothing is assigned to the cache.
+          BigIntegerOps.cachedChecksum = (object) (V6stdByD3633DWBYKCJ() + StringLookup.iAGT7PZUW(1156) + t2U0NtyunMbbNkGbGM0());
+        }
+        catch
+        {
+        }
+        BigIntegerOps.cachedChecksumReady = true;
+      }
+      if ((string) BigIntegerOps.cachedChecksum == string.Empty)
+        BigIntegerOps.cachedChecksum = (object) "";
+      return (string) BigIntegerOps.cachedChecksum;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string BuildCompositeIdentifier()
+    {
+      if (!BigIntegerOps.cachedMarkerReady)
+      {
+        try
+        {
+          // Three parts with a separator between each pair, in the order 0, 2, 4. Changing the
+          // order or the separator changes the identifier and breaks matching against earlier
+          // values.
+          string[] strArray = new string[5];
+          strArray[0] = (string) V6stdByD3633DWBYKCJ();
+          strArray[1] = StringLookup.iAGT7PZUW(1156);
+          strArray[2] = (string) t2U0NtyunMbbNkGbGM0();
+          strArray[3] = StringLookup.iAGT7PZUW(1156);
+          strArray[4] = (string) XHvqe3yC9wum8Mu63Vx();
+          BigIntegerOps.cachedCompositeId = (object) string.Concat(strArray);
+        }
+        catch
+        {
+        }
+        // Set after the try block, so a failed build is not attempted again.
+        BigIntegerOps.cachedMarkerReady = true;
+      }
+      if ((string) BigIntegerOps.cachedCompositeId == string.Empty)
+        BigIntegerOps.cachedCompositeId = (object) "";
+      return (string) BigIntegerOps.cachedCompositeId;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string GetMachineKey()
+    {
+      if (!BigIntegerOps.cachedOffsetReady)
+      {
+        // There is no try block here. If the call throws, the flag stays false and the next call
+        // tries again.
+        BigIntegerOps.jEXdlPritr = (object) GetSegmentOne();
+        BigIntegerOps.cachedOffsetReady = true;
+      }
+      return (string) BigIntegerOps.jEXdlPritr;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string QueryFirstNonEmptyWmiValue()
+    {
+      try
+      {
+        string str = string.Empty;
+        string strQuery = StringLookup.iAGT7PZUW(1014);
+        foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
+        {
+          try
+          {
+            // A null property or a null value skips the instance without ending the scan.
+            if (instance.Properties[StringLookup.iAGT7PZUW(1780)] != null && instance.Properties[StringLookup.iAGT7PZUW(1780)].Value != null)
+            {
+              if (str == string.Empty)
+              {
+                str = instance.Properties[StringLookup.iAGT7PZUW(1780)].Value.ToString();
+                // Breaks only on a non-empty value. An empty one is reset so that the next
+                // instance is examined.
+                if (str.Length != 0)
+                  break;
+                str = string.Empty;
+              }
+            }
+          }
+          catch
+          {
+          }
+        }
+        if (str == string.Empty)
+          str = "";
+        return str;
+      }
+      catch
+      {
+        // Any failure of the query itself returns an empty string instead of throwing, so callers
+        // receive a value either way.
+        return "";
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string GetSecondaryValue()
+    {
+      // Computed once, and the cache holds whatever the first successful call returned.
+      if (!BigIntegerOps.MF5deksTWV)
+      {
+        BigIntegerOps.cachedSecondaryValue = (object) GetSegmentTwo();
+        BigIntegerOps.MF5deksTWV = true;
+      }
+      return (string) BigIntegerOps.cachedSecondaryValue;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string QueryWmiValueFallback()
+    {
+      try
+      {
+        string str = string.Empty;
+        string strQuery = StringLookup.iAGT7PZUW(1014);
+        foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
+        {
+          try
+          {
+            if (str == string.Empty)
+            {
+              // Same scan rule as the other queries: the first non-empty value wins, and instances
+              // that throw are skipped.
+              if (instance.Properties[StringLookup.iAGT7PZUW(930)] != null && instance.Properties[StringLookup.iAGT7PZUW(930)].Value != null)
+              {
+                str = instance.Properties[StringLookup.iAGT7PZUW(930)].Value.ToString();
+                if (str.Length != 0)
+                  break;
+                str = string.Empty;
+              }
+            }
+          }
+          catch
+          {
+          }
+        }
+        if (str == string.Empty)
+          str = "";
+        return str;
+      }
+      catch
+      {
+        return "";
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string GetTertiaryValue()
+    {
+      // Cached on first success. An exception leaves the flag false, so the next call retries.
+      if (!BigIntegerOps.cachedBlockReady)
+      {
+        BigIntegerOps.cachedBlock = (object) GetSegmentThree();
+        BigIntegerOps.cachedBlockReady = true;
+      }
+      return (string) BigIntegerOps.cachedBlock;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static string QueryWmiValueAlternate()
+    {
+      try
+      {
+        string str = string.Empty;
+        string strQuery = StringLookup.iAGT7PZUW(1014);
+        foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
+        {
+          try
+          {
+            if (str == string.Empty)
+            {
+              // The first non-empty value wins. This result decides whether the fallback class
+              // scan runs.
+              if (instance.Properties[StringLookup.iAGT7PZUW(1474)] != null && instance.Properties[StringLookup.iAGT7PZUW(1474)].Value != null)
+              {
+                str = instance.Properties[StringLookup.iAGT7PZUW(1474)].Value.ToString();
+                if (str.Length != 0)
+                  break;
+                str = string.Empty;
+              }
+            }
+          }
+          catch
+          {
+          }
+        }
+        if (str == string.Empty)
+          str = "";
+        return str;
+      }
+      catch
+      {
+        return "";
+      }
+    }
+  }
+}

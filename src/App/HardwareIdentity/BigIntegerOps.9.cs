@@ -1,0 +1,85 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace App.HardwareIdentity {
+    internal sealed partial class BigIntegerOps {
+        internal sealed partial class DisplayResources {
+            /// <summary>
+            /// Returns the value unchanged when it starts with '&lt;', when the check on it with
+            /// two table strings removed succeeds, or when combining fails; otherwise joins it to
+            /// basePath with a backslash.
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public string UnwrapValue(string basePath, string value) {
+                string result;
+                try {
+                    if (value != null && xmEGCE7hYOSI0uwf9NZ(value) > 0 && CYx2YC7sDyevkM8Msyv(value, 0) == '<') {
+                        result = value;
+                    } else if (dWb2cY7PCTlD6Ps8KX0(ReplaceText(ReplaceText(value, StringTable.StringLookup.iAGT7PZUW(12134), ""), StringTable.StringLookup.iAGT7PZUW(12140), ""))) {
+                        result = value;
+                    } else {
+                        result = (string)X7fviQ7xVA7IUQtEksL(lKvQpn7NZcqo5rkPyYB(basePath), (object)'\\', value);
+                    }
+                } catch {
+                    // Any failure while combining leaves the stored value as it was.
+                    result = value;
+                }
+                return result;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void WriteDocument(string path, bool writeRawData) {
+                // Copies of all six entries are taken before any is rewritten relative to path,
+                // and are written back after saving.
+                string savedPrefix = (string)PrefixText;
+                string savedFirst = (string)RtvPOVN4wO;
+                string savedName = (string)NameText;
+                string savedTag = (string)TagText;
+                string savedFourth = (string)FourthMarker;
+                // The fifth marker is transformed before its copy is taken, so the restore below
+                // puts back the transformed value, not the one held on entry.
+                FifthMarker = x7U7CN7cXiyFgkUg5RV(FifthMarker);
+                string savedFifth = (string)FifthMarker;
+
+                // Empty entries are left as they are and are not made relative.
+                if (xmEGCE7hYOSI0uwf9NZ(PrefixText) > 0) {
+                    PrefixText = GetRelativePath(path, (string)PrefixText);
+                }
+                if (xmEGCE7hYOSI0uwf9NZ(RtvPOVN4wO) > 0) {
+                    RtvPOVN4wO = GetRelativePath(path, (string)RtvPOVN4wO);
+                }
+                if (xmEGCE7hYOSI0uwf9NZ(NameText) > 0) {
+                    NameText = GetRelativePath(path, (string)NameText);
+                }
+                if (xmEGCE7hYOSI0uwf9NZ(TagText) > 0) {
+                    TagText = GetRelativePath(path, (string)TagText);
+                }
+                if (xmEGCE7hYOSI0uwf9NZ(FifthMarker) > 0) {
+                    FifthMarker = GetRelativePath(path, (string)FifthMarker);
+                }
+                if (xmEGCE7hYOSI0uwf9NZ(FourthMarker) > 0) {
+                    FourthMarker = GetRelativePath(path, (string)FourthMarker);
+                }
+
+                if (writeRawData) {
+                    byte[] data = SToevaonOf();
+                    // FileMode.Create truncates any existing file at path.
+                    FileStream stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
+                    Uh8XIQ7JK6dIcmFEdK0(stream, data, 0, data.Length);
+                    BTXwm27m5OMbLNTn5sy(stream);
+                } else {
+                    SatE6R79FPPVKlHp2LE(BuildReport(false, false), path);
+                }
+
+                // Restoring after the write means the saved file holds relative entries while the
+                // object keeps its own; if the write throws, the entries stay relative.
+                PrefixText = savedPrefix;
+                RtvPOVN4wO = savedFirst;
+                FourthMarker = savedFourth;
+                FifthMarker = savedFifth;
+                NameText = savedName;
+                TagText = savedTag;
+            }
+        }
+    }
+}
