@@ -2,7 +2,7 @@
 // No string is decoded here: every id answers the placeholder "#" + id.
 namespace StringTable
 {
-    internal static class StringLookup
+    internal static partial class StringLookup
     {
         internal static string GetString(int id)
         {

@@ -167,7 +167,6 @@ namespace ProgressBarApp
 			// The startup call runs before any control is created. InitializeComponent must stay
 			// last because the property accessors depend on the labels and panel it builds.
 			MessageBoxForm.RunStartupCheck();
-			MessageBoxForm.PrepareForm(this);
 			this.InitializeComponent();
 		}
 
@@ -596,7 +595,6 @@ namespace ProgressBarApp
 			public GradientPanel()
 			{
 				RunPanelStartupCheck();
-				PreparePanel(this);
 				// ResizeRedraw repaints the whole panel on resize so the gradient is rebuilt for
 				// the new size. The double-buffering, AllPaintingInWmPaint and UserPaint flags
 				// together remove erase flicker.
