@@ -1,5 +1,4 @@
 using ProcessDevice.CANBusDriver;
-using ProcessDevice.JSON;
 using System;
 using System.Runtime.InteropServices;
 using IxriRia;
@@ -66,9 +65,11 @@ namespace CANBusDriver
                 kDbitTiming db = kDbitTiming.Dbit_1Mbps;
                 CANBaudrate baud = BaudRate;
 
-                // If either name fails to parse, TryParse leaves the out value at the enum default
+                // The arbitration name is built from the rate, e.g. CANBaudrate_500K gives Abit_500Kbps
+                // and CANBaudrate_1000K Abit_1Mbps. If either name fails to parse (a rate kAbitTiming
+                // lacks, such as 20K), TryParse leaves the out value at the enum default
                 // rather than the 500K/1M defaults set above, and only a log line is written.
-                if (!Enum.TryParse<kAbitTiming>(baud.ToString().Replace("Dbit_", "Dbit_") + "", out ab)
+                if (!Enum.TryParse<kAbitTiming>("Abit_" + ((uint)baud >= 1000000 ? (uint)baud / 1000000 + "M" : (uint)baud / 1000 + "K") + "bps", out ab)
                     || !Enum.TryParse<kDbitTiming>(DataBitRateFd.ToString(), out db))
                 {
                     SmartFrameWork.Console.WriteLine("error baudrate，base baudrate:{0}");

@@ -1,0 +1,10 @@
+namespace CANBusDriver
+{
+    public enum CANStatus
+    {
+        ERROR_OK,
+        ERROR_UNKNOWN,
+        ERROR_RESOURCE,
+        ERROR_BUSPASSIVE,
+    }
+}
