@@ -2,7 +2,7 @@
 // No string is decoded here: every id answers the placeholder "#" + id.
 namespace StringTable
 {
-    internal static partial class StringLookup
+    internal static class StringLookup
     {
         internal static string GetString(int id)
         {
@@ -19,5 +19,10 @@ namespace StringTable
             return GetString(id);
         }
 
+        // Not a string: the digest ColorCodec.TransformValue takes of hardware values (MD5).
+        internal static object Resolve(object bytes)
+        {
+            return App.HardwareIdentity.BigIntegerOps.ComputeDigest(bytes);
+        }
     }
 }

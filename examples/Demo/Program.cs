@@ -61,6 +61,15 @@ namespace Demo
                         Application.Run(form);
                         return 0;
                     }
+                case "identity":
+                    {
+                        // identity: prints this machine's hardware code, key and token (no WMI on Linux: the code is empty).
+                        App.HardwareIdentity.BigIntegerOps ops = new App.HardwareIdentity.BigIntegerOps();
+                        Console.WriteLine("hardware code: " + ops.GetHardwareCode());
+                        Console.WriteLine("key: " + App.HardwareIdentity.BigIntegerOps.ColorCodec.ResolveKey());
+                        Console.WriteLine("token: " + App.HardwareIdentity.BigIntegerOps.ColorCodec.ResolveToken(true, true, true, true));
+                        return 0;
+                    }
                 default:
                     Console.WriteLine("usage: Demo.exe can|dialog|identity [arguments]");
                     return 1;

@@ -79,7 +79,7 @@ namespace App.HardwareIdentity
                     // Unlike the first method, this one passes the raw value through a helper
                     // before stripping. The two methods can therefore cache different strings for
                     // the same instance.
-                    str = (string) yHdYlvyQXdG8XUojH7Y(instance[StringLookup.iAGT7PZUW(1750)].ToString());
+                    str = (string) ColorCodec.ToUpperText(instance[StringLookup.iAGT7PZUW(1750)].ToString());
                     str = str.Replace(StringLookup.iAGT7PZUW(1774), "");
                   }
                 }
@@ -114,7 +114,7 @@ namespace App.HardwareIdentity
         {
           // Two parts joined by one separator. For example, parts "A" and "B" give "A", then the
           // separator, then "B". If either call throws, nothing is assigned to the cache.
-          BigIntegerOps.cachedChecksum = (object) (V6stdByD3633DWBYKCJ() + StringLookup.iAGT7PZUW(1156) + t2U0NtyunMbbNkGbGM0());
+          BigIntegerOps.cachedChecksum = (object) (GetMachineKey() + StringLookup.iAGT7PZUW(1156) + GetSecondaryValue());
         }
         catch
         {
@@ -137,11 +137,11 @@ namespace App.HardwareIdentity
           // order or the separator changes the identifier and breaks matching against earlier
           // values.
           string[] strArray = new string[5];
-          strArray[0] = (string) V6stdByD3633DWBYKCJ();
+          strArray[0] = (string) GetMachineKey();
           strArray[1] = StringLookup.iAGT7PZUW(1156);
-          strArray[2] = (string) t2U0NtyunMbbNkGbGM0();
+          strArray[2] = (string) GetSecondaryValue();
           strArray[3] = StringLookup.iAGT7PZUW(1156);
-          strArray[4] = (string) XHvqe3yC9wum8Mu63Vx();
+          strArray[4] = (string) GetTertiaryValue();
           BigIntegerOps.cachedCompositeId = (object) string.Concat(strArray);
         }
         catch

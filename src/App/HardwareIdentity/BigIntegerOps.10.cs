@@ -13,49 +13,49 @@ namespace App.HardwareIdentity
 			public void ReadPayload(string path)
 			{
 				FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
-				qddjSZkOT0WuQ7kOfru(file, 0L);
+				SetStreamPosition(file, 0L);
 				byte[] content = new byte[BG5mmwkoMgjyeTCv1UG(file)];
 				wLr3nhkZMOjQwX5QDlI(file, content, 0, content.Length);
-				BTXwm27m5OMbLNTn5sy(file);
+				CsvWriter.CloseStream(file);
 				byte[] data = content;
 				MemoryStream input = new MemoryStream();
 				Uh8XIQ7JK6dIcmFEdK0(input, data, 0, data.Length);
 				BigIntegerOps ops = new BigIntegerOps();
 				// Decoding always passes true as the second argument, as every other load path
 				// here does.
-				byte[] decoded = (byte[])oP7LDmkyxoe2eiwckwW(ops, input, true);
+				byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 				MemoryStream output = new MemoryStream(decoded.Length);
 				// The position is reset to zero after the stream is created and again after
 				// writing, so the reader starts at the first decoded byte.
-				qddjSZkOT0WuQ7kOfru(output, 0L);
+				SetStreamPosition(output, 0L);
 				Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
-				qddjSZkOT0WuQ7kOfru(output, 0L);
+				SetStreamPosition(output, 0L);
 				ChunkReader reader = new ChunkReader((Stream)output);
-				BTXwm27m5OMbLNTn5sy(output);
+				CsvWriter.CloseStream(output);
 				ReadLicense(reader);
 				// Only non-empty values are rewritten with the path, so empty settings stay empty.
 				// All six fields follow the same rule.
-				if (xmEGCE7hYOSI0uwf9NZ(PrefixText) > 0)
+				if (ColorCodec.GetTextLength(PrefixText) > 0)
 				{
 					PrefixText = UnwrapValue(path, (string)PrefixText);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(RtvPOVN4wO) > 0)
+				if (ColorCodec.GetTextLength(RtvPOVN4wO) > 0)
 				{
 					RtvPOVN4wO = UnwrapValue(path, (string)RtvPOVN4wO);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(NameText) > 0)
+				if (ColorCodec.GetTextLength(NameText) > 0)
 				{
 					NameText = UnwrapValue(path, (string)NameText);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(TagText) > 0)
+				if (ColorCodec.GetTextLength(TagText) > 0)
 				{
 					TagText = UnwrapValue(path, (string)TagText);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(FourthMarker) > 0)
+				if (ColorCodec.GetTextLength(FourthMarker) > 0)
 				{
 					FourthMarker = UnwrapValue(path, (string)FourthMarker);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(FifthMarker) > 0)
+				if (ColorCodec.GetTextLength(FifthMarker) > 0)
 				{
 					FifthMarker = UnwrapValue(path, (string)FifthMarker);
 				}
@@ -72,13 +72,13 @@ namespace App.HardwareIdentity
 				MemoryStream input = new MemoryStream();
 				Uh8XIQ7JK6dIcmFEdK0(input, data, 0, data.Length);
 				BigIntegerOps ops = new BigIntegerOps();
-				byte[] decoded = (byte[])oP7LDmkyxoe2eiwckwW(ops, input, true);
+				byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 				MemoryStream output = new MemoryStream(decoded.Length);
-				qddjSZkOT0WuQ7kOfru(output, 0L);
+				SetStreamPosition(output, 0L);
 				Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
-				qddjSZkOT0WuQ7kOfru(output, 0L);
+				SetStreamPosition(output, 0L);
 				ChunkReader reader = new ChunkReader((Stream)output);
-				BTXwm27m5OMbLNTn5sy(output);
+				CsvWriter.CloseStream(output);
 				ReadLicense(reader);
 			}
 
@@ -89,19 +89,19 @@ namespace App.HardwareIdentity
 					MemoryStream input = new MemoryStream();
 					Uh8XIQ7JK6dIcmFEdK0(input, payload, 0, payload.Length);
 					BigIntegerOps ops = new BigIntegerOps();
-					byte[] decoded = (byte[])oP7LDmkyxoe2eiwckwW(ops, input, true);
+					byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 					MemoryStream output = new MemoryStream(decoded.Length);
-					qddjSZkOT0WuQ7kOfru(output, 0L);
+					SetStreamPosition(output, 0L);
 					Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
-					qddjSZkOT0WuQ7kOfru(output, 0L);
+					SetStreamPosition(output, 0L);
 					ChunkReader reader = new ChunkReader((Stream)output);
-					BTXwm27m5OMbLNTn5sy(output);
+					CsvWriter.CloseStream(output);
 					// The group and both fields are looked up by string table ids. A missing group
 					// or field fails inside this block, and only the callers' catch blocks turn
 					// that into a key reset.
-					ElementGroup group = (ElementGroup)VxMMv97RiBJXrg0N0O3(E4OpYp7fQK6pDPVCm6G(reader), StringTable.StringLookup.iAGT7PZUW(12018));
-					byte[] content = (byte[])XHmCPFk1kqFt5bp0s9V(TLx9Lr7pL0V69CR4YNv(group, StringTable.StringLookup.iAGT7PZUW(12066)));
-					byte[] signature = (byte[])XHmCPFk1kqFt5bp0s9V(TLx9Lr7pL0V69CR4YNv(group, StringTable.StringLookup.iAGT7PZUW(12096)));
+					ElementGroup group = (ElementGroup)VxMMv97RiBJXrg0N0O3(GetGroups(reader), StringTable.StringLookup.iAGT7PZUW(12018));
+					byte[] content = (byte[])DecodeBase64(TLx9Lr7pL0V69CR4YNv(group, StringTable.StringLookup.iAGT7PZUW(12066)));
+					byte[] signature = (byte[])DecodeBase64(TLx9Lr7pL0V69CR4YNv(group, StringTable.StringLookup.iAGT7PZUW(12096)));
 					// The signature is checked with the key holder of owner, not of this instance,
 					// so one owner's key can vouch for payloads loaded into other instances.
 					if (UC1w8ik3DtvQiODlNHi(UnwrapHolder(owner.Fallback), content, signature))
@@ -130,13 +130,13 @@ namespace App.HardwareIdentity
 					MemoryStream input = new MemoryStream();
 					Uh8XIQ7JK6dIcmFEdK0(input, payload, 0, payload.Length);
 					BigIntegerOps ops = new BigIntegerOps();
-					byte[] decoded = (byte[])oP7LDmkyxoe2eiwckwW(ops, input, true);
+					byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 					MemoryStream output = new MemoryStream(decoded.Length);
-					qddjSZkOT0WuQ7kOfru(output, 0L);
+					SetStreamPosition(output, 0L);
 					Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
-					qddjSZkOT0WuQ7kOfru(output, 0L);
+					SetStreamPosition(output, 0L);
 					ChunkReader reader = new ChunkReader((Stream)output);
-					BTXwm27m5OMbLNTn5sy(output);
+					CsvWriter.CloseStream(output);
 					// Unsigned payloads are only decoded and validated; no signature is checked on
 					// this path.
 					Validate(reader);
@@ -149,11 +149,11 @@ namespace App.HardwareIdentity
 				MemoryStream input = new MemoryStream();
 				Uh8XIQ7JK6dIcmFEdK0(input, buffer, 0, buffer.Length);
 				BigIntegerOps ops = new BigIntegerOps();
-				byte[] decoded = (byte[])oP7LDmkyxoe2eiwckwW(ops, input, true);
+				byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 				MemoryStream output = new MemoryStream(decoded.Length);
-				qddjSZkOT0WuQ7kOfru(output, 0L);
+				SetStreamPosition(output, 0L);
 				Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
-				qddjSZkOT0WuQ7kOfru(output, 0L);
+				SetStreamPosition(output, 0L);
 				// The output stream is left open here because the returned reader still reads from
 				// it.
 				ChunkReader reader = new ChunkReader((Stream)output);
@@ -168,10 +168,10 @@ namespace App.HardwareIdentity
 				try
 				{
 					FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
-					qddjSZkOT0WuQ7kOfru(file, 0L);
+					SetStreamPosition(file, 0L);
 					content = new byte[BG5mmwkoMgjyeTCv1UG(file)];
 					wLr3nhkZMOjQwX5QDlI(file, content, 0, content.Length);
-					BTXwm27m5OMbLNTn5sy(file);
+					CsvWriter.CloseStream(file);
 					ProcessPayload(content, signed, owner);
 				}
 				catch
@@ -203,10 +203,10 @@ namespace App.HardwareIdentity
 			public ChunkReader ReadFileReader(string path)
 			{
 				FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
-				qddjSZkOT0WuQ7kOfru(file, 0L);
+				SetStreamPosition(file, 0L);
 				byte[] content = new byte[BG5mmwkoMgjyeTCv1UG(file)];
 				wLr3nhkZMOjQwX5QDlI(file, content, 0, content.Length);
-				BTXwm27m5OMbLNTn5sy(file);
+				CsvWriter.CloseStream(file);
 				return CreateReader(content);
 			}
 
@@ -215,27 +215,27 @@ namespace App.HardwareIdentity
 				// This overload reads the chunks straight from the path, with no decoding step,
 				// unlike ReadPayload.
 				ReadLicense(new ChunkReader(path));
-				if (xmEGCE7hYOSI0uwf9NZ(PrefixText) > 0)
+				if (ColorCodec.GetTextLength(PrefixText) > 0)
 				{
 					PrefixText = UnwrapValue(path, (string)PrefixText);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(RtvPOVN4wO) > 0)
+				if (ColorCodec.GetTextLength(RtvPOVN4wO) > 0)
 				{
 					RtvPOVN4wO = UnwrapValue(path, (string)RtvPOVN4wO);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(NameText) > 0)
+				if (ColorCodec.GetTextLength(NameText) > 0)
 				{
 					NameText = UnwrapValue(path, (string)NameText);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(TagText) > 0)
+				if (ColorCodec.GetTextLength(TagText) > 0)
 				{
 					TagText = UnwrapValue(path, (string)TagText);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(FourthMarker) > 0)
+				if (ColorCodec.GetTextLength(FourthMarker) > 0)
 				{
 					FourthMarker = UnwrapValue(path, (string)FourthMarker);
 				}
-				if (xmEGCE7hYOSI0uwf9NZ(FifthMarker) > 0)
+				if (ColorCodec.GetTextLength(FifthMarker) > 0)
 				{
 					FifthMarker = UnwrapValue(path, (string)FifthMarker);
 				}

@@ -16,34 +16,34 @@ namespace App.HardwareIdentity
 
             if (useFirst)
             {
-                result = ReadIdentityPartA();
+                result = GetAdapterMacAddress();
             }
             if (useSecond)
             {
                 // The length check keeps the separator out of the front when the first flag was
                 // false. For example, flags (false, true, true, false) give "B<sep>C", not
                 // "<sep>B<sep>C".
-                if (TextLength(result) > 0)
+                if (ColorCodec.GetTextLength(result) > 0)
                 {
-                    result = Concat(result, StringTable.StringLookup.Get(1156));
+                    result = (string)ConcatObjects(result, StringTable.StringLookup.Get(1156));
                 }
-                result = Concat(result, ReadIdentityPartB());
+                result = (string)ConcatObjects(result, GetFirstWmiSerialValue());
             }
             if (useThird)
             {
-                if (TextLength(result) > 0)
+                if (ColorCodec.GetTextLength(result) > 0)
                 {
-                    result = Concat(result, StringTable.StringLookup.Get(1156));
+                    result = (string)ConcatObjects(result, StringTable.StringLookup.Get(1156));
                 }
-                result = Concat(result, ReadIdentityPartC());
+                result = (string)ConcatObjects(result, BuildCompositeIdentifier());
             }
             if (useFourth)
             {
-                if (TextLength(result) > 0)
+                if (ColorCodec.GetTextLength(result) > 0)
                 {
-                    result = Concat(result, StringTable.StringLookup.Get(1156));
+                    result = (string)ConcatObjects(result, StringTable.StringLookup.Get(1156));
                 }
-                result = Concat(result, ReadIdentityPartD());
+                result = (string)ConcatObjects(result, GetMachineIdentifier());
             }
             return result;
         }
@@ -60,31 +60,31 @@ namespace App.HardwareIdentity
 
             if (useFirst)
             {
-                result = ReadIdentityPartA();
+                result = GetAdapterMacAddress();
             }
             if (useSecond)
             {
-                if (TextLength(result) > 0)
+                if (ColorCodec.GetTextLength(result) > 0)
                 {
-                    result = Concat(result, StringTable.StringLookup.Get(1156));
+                    result = (string)ConcatObjects(result, StringTable.StringLookup.Get(1156));
                 }
-                result = Concat(result, ReadIdentityPartB());
+                result = (string)ConcatObjects(result, GetFirstWmiSerialValue());
             }
             if (useThird)
             {
-                if (TextLength(result) > 0)
+                if (ColorCodec.GetTextLength(result) > 0)
                 {
-                    result = Concat(result, StringTable.StringLookup.Get(1156));
+                    result = (string)ConcatObjects(result, StringTable.StringLookup.Get(1156));
                 }
-                result = Concat(result, ReadIdentityPartC());
+                result = (string)ConcatObjects(result, BuildCompositeIdentifier());
             }
             if (useFourth)
             {
-                if (TextLength(result) > 0)
+                if (ColorCodec.GetTextLength(result) > 0)
                 {
-                    result = Concat(result, StringTable.StringLookup.Get(1156));
+                    result = (string)ConcatObjects(result, StringTable.StringLookup.Get(1156));
                 }
-                result = Concat(result, ReadIdentityPartE());
+                result = (string)ConcatObjects(result, GetFallbackMacAddress());
             }
             return result;
         }
@@ -107,11 +107,11 @@ namespace App.HardwareIdentity
             // An enabled part adds bytes 3 and 11 of the digest of that part's own text.
             if (useFirst)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartA()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), GetAdapterMacAddress()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
                 // The three-argument Concat appends the second byte and then the separator,
                 // closing this group.
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
@@ -122,51 +122,51 @@ namespace App.HardwareIdentity
 
             if (useSecond)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartB()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), GetFirstWmiSerialValue()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
                 // A skipped part is replaced by bytes of the digest of the text so far. Each
                 // fallback position uses its own byte pair: 15/7 here, 2/14 for the third part,
                 // and 1/9 for the fourth. Byte 15 means the digest must be at least 16 bytes long.
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-                result = Concat(result, hash[15].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[7].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+                result = (string)ConcatObjects(result, hash[15].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[7].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
 
             if (useThird)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartC()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), BuildCompositeIdentifier()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-                result = Concat(result, hash[2].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[14].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+                result = (string)ConcatObjects(result, hash[2].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[14].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
 
             if (useFourth)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartF()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), GetMacAddress()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-                result = Concat(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[9].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+                result = (string)ConcatObjects(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[9].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
 
             // The closing pair is always taken from the digest of the complete text. It ties the
             // last group to every earlier group and has no separator after it.
-            hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-            result = Concat(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
-            result = Concat(result, hash[9].ToString(StringTable.StringLookup.Get(1162)));
+            hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+            result = (string)ConcatObjects(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
+            result = (string)ConcatObjects(result, hash[9].ToString(StringTable.StringLookup.Get(1162)));
             return result;
         }
 
@@ -185,9 +185,9 @@ namespace App.HardwareIdentity
 
             if (useFirst)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartA()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), GetAdapterMacAddress()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
@@ -198,50 +198,50 @@ namespace App.HardwareIdentity
 
             if (useSecond)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartB()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), GetFirstWmiSerialValue()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
                 // This fallback hashes the text so far, so its bytes depend on which earlier parts
                 // were enabled.
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-                result = Concat(result, hash[15].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[7].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+                result = (string)ConcatObjects(result, hash[15].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[7].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
 
             if (useThird)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartC()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), BuildCompositeIdentifier()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-                result = Concat(result, hash[2].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[14].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+                result = (string)ConcatObjects(result, hash[2].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[14].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
 
             if (useFourth)
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), ReadIdentityPartG()));
-                result = Concat(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), GetIpAddress()));
+                result = (string)ConcatObjects(result, hash[3].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[11].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
             else
             {
-                hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-                result = Concat(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
-                result = Concat(result, hash[9].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
+                hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+                result = (string)ConcatObjects(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
+                result = (string)CsvWriter.ConcatThreeObjects(result, hash[9].ToString(StringTable.StringLookup.Get(1162)), StringTable.StringLookup.Get(1156));
             }
 
             // The closing pair is bytes 1 and 9 of the digest of the complete text, with no
             // separator after them.
-            hash = ComputeDigest(EncodeText(GetTextEncoding(), result));
-            result = Concat(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
-            result = Concat(result, hash[9].ToString(StringTable.StringLookup.Get(1162)));
+            hash = ComputeDigest(ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), result));
+            result = (string)ConcatObjects(result, hash[1].ToString(StringTable.StringLookup.Get(1162)));
+            result = (string)ConcatObjects(result, hash[9].ToString(StringTable.StringLookup.Get(1162)));
             return result;
         }
     }

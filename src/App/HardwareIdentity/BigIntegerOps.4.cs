@@ -91,11 +91,11 @@ namespace App.HardwareIdentity
 			// every requested name.
 			if (value == null)
 			{
-				AddElement(group, name, "", "");
+				DisplayResources.WriteRegistryValue(group, name, "", "");
 			}
 			else
 			{
-				AddElement(group, name, value.ToString(), "");
+				DisplayResources.WriteRegistryValue(group, name, value.ToString(), "");
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace App.HardwareIdentity
 			for (int i = 0; i < text.Length; i++)
 			{
 				// Each character becomes one byte, so the stream length equals the string length.
-				array[i] = CharToByte(text[i]);
+				array[i] = IntToByte(text[i]);
 			}
 			MemoryStream memoryStream = new MemoryStream();
 			memoryStream.Write(array, 0, array.Length);
@@ -195,7 +195,7 @@ namespace App.HardwareIdentity
 			byte[] array = new byte[text.Length];
 			for (int i = 0; i < text.Length; i++)
 			{
-				array[i] = CharToByte(text[i]);
+				array[i] = IntToByte(text[i]);
 			}
 			MemoryStream memoryStream = new MemoryStream();
 			memoryStream.Write(array, 0, array.Length);

@@ -23,7 +23,7 @@ namespace App.HardwareIdentity
                 IsLoaded = true;
                 IsCancelled = false;
                 DefaultText = "";
-                o1sdq8PAVI = "";
+                ThirdKeyPart = "";
                 ItemList = new System.Collections.ArrayList();
                 FourthKeyPart = new System.Collections.ArrayList();
                 IsEnabled = false;
@@ -96,7 +96,7 @@ namespace App.HardwareIdentity
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static object BuildSenaryBlob(bool e, bool o, bool w, bool x)
             {
-                return BigIntegerOps.ComposeResultString(e, o, w, x);
+                return BigIntegerOps.BuildSecondToken(e, o, w, x);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static void InitializeHooks()
@@ -231,7 +231,7 @@ namespace App.HardwareIdentity
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static object LoadBaseboards()
             {
-                return BigIntegerOps.QueryFallbackDiskId();
+                return BigIntegerOps.GetFallbackMacAddress();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static object LoadDrives()
@@ -287,14 +287,12 @@ namespace App.HardwareIdentity
             public RsaCipher()
             {
                 EnsureInitialized();
-                InitializeBase(this);
                 KeySizeBytes = 128;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public RsaCipher(int e)
             {
                 EnsureInitialized();
-                InitializeBase(this);
                 KeySizeBytes = e / 8;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -42,7 +42,7 @@ namespace App.HardwareIdentity
                         {
                             // Each byte is appended in turn, so the string length follows
                             // AddressLength.
-                            address = (string)ConcatStrings(address, info.Address[index].ToString(StringTable.StringLookup.Get(1162)));
+                            address = (string)ColorCodec.ConcatStrings(address, info.Address[index].ToString(StringTable.StringLookup.Get(1162)));
                         }
                     }
                     // The buffer is freed only when no exception occurs; any failure leaves
@@ -52,7 +52,7 @@ namespace App.HardwareIdentity
                 catch
                 {
                 }
-                if (StringEquals(address, string.Empty))
+                if (ColorCodec.EqualsText(address, string.Empty))
                 {
                     address = "";
                 }

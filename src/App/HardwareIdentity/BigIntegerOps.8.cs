@@ -16,9 +16,9 @@ namespace App.HardwareIdentity
 				ThrowIfDisposed();
 				// The first call on a fresh writer moves it from Initial to Started. The record
 				// then ends with an empty line.
-				if (Xlie1TTT78 == BigIntegerOps.WriterState.Initial)
+				if (state == BigIntegerOps.WriterState.Initial)
 				{
-					Xlie1TTT78 = BigIntegerOps.WriterState.Started;
+					state = BigIntegerOps.WriterState.Started;
 				}
 				WriteLine("");
 			}
@@ -27,14 +27,14 @@ namespace App.HardwareIdentity
 			public void WriteComment(string text)
 			{
 				ThrowIfDisposed();
-				if (Xlie1TTT78 == BigIntegerOps.WriterState.Initial)
+				if (state == BigIntegerOps.WriterState.Initial)
 				{
-					Xlie1TTT78 = BigIntegerOps.WriterState.Started;
+					state = BigIntegerOps.WriterState.Started;
 				}
 				// A null comment writes only the line ending, without the comment prefix.
 				if (text != null)
 				{
-					WriteLine((string)ConcatThreeObjects(dfie2PPILW, StringTable.StringLookup.GetString(576), text));
+					WriteLine((string)ConcatThreeObjects(separator, StringTable.StringLookup.GetString(576), text));
 					return;
 				}
 				WriteLine("");
@@ -58,7 +58,7 @@ namespace App.HardwareIdentity
 				// The writer is closed before the stream under it, so text it still holds is
 				// flushed into an open stream.
 				CloseWriter(innerWriter);
-				CloseStream(sKTemnf5xj);
+				CloseStream(baseStream);
 				disposed = true;
 				// The finalizer is suppressed only on the explicit path (disposing is true).
 				if (disposing)
@@ -74,7 +74,7 @@ namespace App.HardwareIdentity
 				// Without quoting, only the strip runs. With quoting, the field is wrapped in
 				// double quotes first, so the strip also sees the added quotes. For example, abc
 				// becomes "abc" and then has every occurrence of the lookup string removed.
-				if (!lrge48wJAh)
+				if (!atLineStart)
 				{
 					result = StripText(text);
 				}
@@ -94,7 +94,7 @@ namespace App.HardwareIdentity
 				// Only Finished returns quietly. Initial and Started throw, since nothing has been
 				// finished yet, and Closed throws the same message ThrowIfDisposed uses. A state
 				// not listed here also falls through without an error.
-				BigIntegerOps.WriterState state = Xlie1TTT78;
+				BigIntegerOps.WriterState state = this.state;
 				switch (state)
 				{
 					case BigIntegerOps.WriterState.Initial:
@@ -114,7 +114,7 @@ namespace App.HardwareIdentity
 			{
 				// This checks the writer state, not the disposed flag. A writer that has been
 				// disposed but whose state is not Closed still passes.
-				if (Xlie1TTT78 == BigIntegerOps.WriterState.Closed)
+				if (state == BigIntegerOps.WriterState.Closed)
 				{
 					throw new InvalidOperationException(StringTable.StringLookup.GetString(3532));
 				}
@@ -128,11 +128,11 @@ namespace App.HardwareIdentity
 				{
 					return "";
 				}
-				// The result is lookup string, dfie2PPILW, lookup string, text, joined in that
+				// The result is lookup string, separator, lookup string, text, joined in that
 				// order.
 				object[] obj = new object[4];
 				obj[0] = StringTable.StringLookup.GetString(576);
-				obj[1] = dfie2PPILW;
+				obj[1] = separator;
 				obj[2] = StringTable.StringLookup.GetString(576);
 				obj[3] = text;
 				return (string)ConcatObjectArray(obj);
@@ -149,8 +149,8 @@ namespace App.HardwareIdentity
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			private void WriteLine(string text)
 			{
-				// Every line ends with TO4eZote8I, not Environment.NewLine.
-				WriteRaw((string)ConcatTwoStrings(text, TO4eZote8I));
+				// Every line ends with presetText, not Environment.NewLine.
+				WriteRaw((string)ConcatTwoStrings(text, presetText));
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

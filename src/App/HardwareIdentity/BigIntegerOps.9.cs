@@ -13,12 +13,12 @@ namespace App.HardwareIdentity {
             public string UnwrapValue(string basePath, string value) {
                 string result;
                 try {
-                    if (value != null && xmEGCE7hYOSI0uwf9NZ(value) > 0 && CYx2YC7sDyevkM8Msyv(value, 0) == '<') {
+                    if (value != null && ColorCodec.GetTextLength(value) > 0 && ColorCodec.GetCharAt(value, 0) == '<') {
                         result = value;
                     } else if (dWb2cY7PCTlD6Ps8KX0(ReplaceText(ReplaceText(value, StringTable.StringLookup.iAGT7PZUW(12134), ""), StringTable.StringLookup.iAGT7PZUW(12140), ""))) {
                         result = value;
                     } else {
-                        result = (string)X7fviQ7xVA7IUQtEksL(lKvQpn7NZcqo5rkPyYB(basePath), (object)'\\', value);
+                        result = (string)CsvWriter.ConcatThreeObjects(lKvQpn7NZcqo5rkPyYB(basePath), (object)'\\', value);
                     }
                 } catch {
                     // Any failure while combining leaves the stored value as it was.
@@ -38,26 +38,26 @@ namespace App.HardwareIdentity {
                 string savedFourth = (string)FourthMarker;
                 // The fifth marker is transformed before its copy is taken, so the restore below
                 // puts back the transformed value, not the one held on entry.
-                FifthMarker = x7U7CN7cXiyFgkUg5RV(FifthMarker);
+                FifthMarker = ColorCodec.TrimText(FifthMarker);
                 string savedFifth = (string)FifthMarker;
 
                 // Empty entries are left as they are and are not made relative.
-                if (xmEGCE7hYOSI0uwf9NZ(PrefixText) > 0) {
+                if (ColorCodec.GetTextLength(PrefixText) > 0) {
                     PrefixText = GetRelativePath(path, (string)PrefixText);
                 }
-                if (xmEGCE7hYOSI0uwf9NZ(RtvPOVN4wO) > 0) {
+                if (ColorCodec.GetTextLength(RtvPOVN4wO) > 0) {
                     RtvPOVN4wO = GetRelativePath(path, (string)RtvPOVN4wO);
                 }
-                if (xmEGCE7hYOSI0uwf9NZ(NameText) > 0) {
+                if (ColorCodec.GetTextLength(NameText) > 0) {
                     NameText = GetRelativePath(path, (string)NameText);
                 }
-                if (xmEGCE7hYOSI0uwf9NZ(TagText) > 0) {
+                if (ColorCodec.GetTextLength(TagText) > 0) {
                     TagText = GetRelativePath(path, (string)TagText);
                 }
-                if (xmEGCE7hYOSI0uwf9NZ(FifthMarker) > 0) {
+                if (ColorCodec.GetTextLength(FifthMarker) > 0) {
                     FifthMarker = GetRelativePath(path, (string)FifthMarker);
                 }
-                if (xmEGCE7hYOSI0uwf9NZ(FourthMarker) > 0) {
+                if (ColorCodec.GetTextLength(FourthMarker) > 0) {
                     FourthMarker = GetRelativePath(path, (string)FourthMarker);
                 }
 
@@ -66,7 +66,7 @@ namespace App.HardwareIdentity {
                     // FileMode.Create truncates any existing file at path.
                     FileStream stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
                     Uh8XIQ7JK6dIcmFEdK0(stream, data, 0, data.Length);
-                    BTXwm27m5OMbLNTn5sy(stream);
+                    CsvWriter.CloseStream(stream);
                 } else {
                     SatE6R79FPPVKlHp2LE(BuildReport(false, false), path);
                 }

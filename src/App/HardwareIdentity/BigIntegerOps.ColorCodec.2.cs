@@ -26,9 +26,9 @@ namespace App.HardwareIdentity
 
                 // This is the same two-byte fragment scheme, applied to the resolved setting text.
                 byte[] settingHash = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), ResolveSetting()));
-                o1sdq8PAVI = settingHash[3].ToString(StringTable.StringLookup.GetString(1162));
-                o1sdq8PAVI = ConcatStrings(o1sdq8PAVI, settingHash[11].ToString(StringTable.StringLookup.GetString(1162)));
-                o1sdq8PAVI = ToUpperText(o1sdq8PAVI);
+                ThirdKeyPart = settingHash[3].ToString(StringTable.StringLookup.GetString(1162));
+                ThirdKeyPart = ConcatStrings(ThirdKeyPart, settingHash[11].ToString(StringTable.StringLookup.GetString(1162)));
+                ThirdKeyPart = ToUpperText(ThirdKeyPart);
 
                 try
                 {
@@ -59,7 +59,7 @@ namespace App.HardwareIdentity
                     // whatever was added before it.
                     ManagementClass adapterClass = new ManagementClass(StringTable.StringLookup.GetString(1658));
                     ManagementObjectCollection adapters = (ManagementObjectCollection)GetManagementInstances(adapterClass);
-                    ManagementObjectCollection.ManagementObjectEnumerator enumerator = (ManagementObjectCollection.ManagementObjectEnumerator)GetItemEnumerator(adapters);
+                    ManagementObjectCollection.ManagementObjectEnumerator enumerator = (ManagementObjectCollection.ManagementObjectEnumerator)GetEnumeratorOf(adapters);
                     try
                     {
                         while (MoveNextItem(enumerator))
@@ -138,7 +138,7 @@ namespace App.HardwareIdentity
                     try
                     {
                         ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(StringTable.StringLookup.GetString(1358));
-                        ManagementObjectCollection.ManagementObjectEnumerator enumerator2 = (ManagementObjectCollection.ManagementObjectEnumerator)GetItemEnumerator(RunManagementQuery(managementObjectSearcher));
+                        ManagementObjectCollection.ManagementObjectEnumerator enumerator2 = (ManagementObjectCollection.ManagementObjectEnumerator)GetEnumeratorOf(RunManagementQuery(managementObjectSearcher));
                         try
                         {
                             while (MoveNextItem(enumerator2))
@@ -201,7 +201,7 @@ namespace App.HardwareIdentity
 
                         managementObjectSearcher = new ManagementObjectSearcher(StringTable.StringLookup.GetString(1502));
                         ManagementObjectCollection managementObjectCollection4 = (ManagementObjectCollection)RunManagementQuery(managementObjectSearcher);
-                        ManagementObjectCollection.ManagementObjectEnumerator enumerator3 = (ManagementObjectCollection.ManagementObjectEnumerator)GetItemEnumerator(managementObjectCollection4);
+                        ManagementObjectCollection.ManagementObjectEnumerator enumerator3 = (ManagementObjectCollection.ManagementObjectEnumerator)GetEnumeratorOf(managementObjectCollection4);
                         try
                         {
                             while (MoveNextItem(enumerator3))

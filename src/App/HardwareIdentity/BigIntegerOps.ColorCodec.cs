@@ -224,7 +224,6 @@ namespace App.HardwareIdentity
                 // Hooks are set up before the instance is registered, so anything that reacts to
                 // registration finds them already in place.
                 InitializeHooks();
-                RegisterInstance(this);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

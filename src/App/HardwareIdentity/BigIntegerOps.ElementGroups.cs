@@ -566,14 +566,20 @@ namespace App.HardwareIdentity
 
 		internal enum ElementKind
 		{
+			Start = 0,
 			KeyValue = 1,
-			Comment = 2
+			Comment = 2,
+			Value = 3,
+			RowEnd = 4
 		}
 
 		internal enum WriterState
 		{
+			Initial = 0,
+			Started = 1,
 			Writing = 2,
-			Closed = 3
+			Closed = 3,
+			Finished = 4
 		}
 	}
 }

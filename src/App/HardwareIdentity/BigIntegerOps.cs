@@ -22,12 +22,12 @@ namespace App.HardwareIdentity
                 ElementGroup group = new ElementGroup(StringTable.StringLookup.iAGT7PZUW(918));
                 // A missing or null property value is stored as an empty string, so every group
                 // always has all of its fields.
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(958), item.Properties[StringTable.StringLookup.iAGT7PZUW(958)].Value?.ToString() ?? "", "");
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(976), item.Properties[StringTable.StringLookup.iAGT7PZUW(976)].Value?.ToString() ?? "", "");
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(958), item.Properties[StringTable.StringLookup.iAGT7PZUW(958)].Value?.ToString() ?? "", "");
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(976), item.Properties[StringTable.StringLookup.iAGT7PZUW(976)].Value?.ToString() ?? "", "");
                 // Groups are appended in query order (first, second, third class). Changing that
                 // order changes the report bytes and anything hashed from them.
-                I6Um3CiTQItOhylRSXl(PAVC66i5TXexCyvfdNB(report), group);
+                AddGroup(GetGroups(report), group);
                 break;
             }
 
@@ -36,8 +36,8 @@ namespace App.HardwareIdentity
             foreach (ManagementObject item in secondInstances)
             {
                 ElementGroup group = new ElementGroup(StringTable.StringLookup.iAGT7PZUW(1048));
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
-                I6Um3CiTQItOhylRSXl(PAVC66i5TXexCyvfdNB(report), group);
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
+                AddGroup(GetGroups(report), group);
                 break;
             }
 
@@ -46,16 +46,16 @@ namespace App.HardwareIdentity
             foreach (ManagementObject item in thirdInstances)
             {
                 ElementGroup group = new ElementGroup(StringTable.StringLookup.iAGT7PZUW(1096));
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(1118), item.Properties[StringTable.StringLookup.iAGT7PZUW(1118)].Value?.ToString() ?? "", "");
-                MmBTAqipf8jQXD9y3MD(group, StringTable.StringLookup.iAGT7PZUW(1130), item.Properties[StringTable.StringLookup.iAGT7PZUW(1130)].Value?.ToString() ?? "", "");
-                I6Um3CiTQItOhylRSXl(PAVC66i5TXexCyvfdNB(report), group);
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(1118), item.Properties[StringTable.StringLookup.iAGT7PZUW(1118)].Value?.ToString() ?? "", "");
+                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(1130), item.Properties[StringTable.StringLookup.iAGT7PZUW(1130)].Value?.ToString() ?? "", "");
+                AddGroup(GetGroups(report), group);
                 break;
             }
 
             MemoryStream MemoryStreamObj = new MemoryStream();
             StreamWriter Sw = new StreamWriter(MemoryStreamObj);
-            FmK5S2ieysSWGNYYU8r(report, Sw);
+            DisplayResources.SaveReport(report, Sw);
             return MemoryStreamObj.ToArray();
         }
 
@@ -66,7 +66,7 @@ namespace App.HardwareIdentity
             HashAlgorithm w;
             // The SHA-256 methods below all hash bytes produced by the same conversion of the
             // input, so each output form describes the same digest of the same input.
-            o = (byte[])Lxm0DJivQylmX6cQ7KQ(Fue7eTiKsEVkgEOwE3B(), e);
+            o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
             try
             {
                 // If creating the CryptoServiceProvider throws, the managed implementation is used
@@ -86,7 +86,7 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] ComputeSha256Bytes(object e)
         {
-            byte[] o = (byte[])Lxm0DJivQylmX6cQ7KQ(Fue7eTiKsEVkgEOwE3B(), e);
+            byte[] o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
             HashAlgorithm w;
             try
             {
@@ -101,7 +101,7 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] ComputeSha256Digest(object e)
         {
-            byte[] o = (byte[])Lxm0DJivQylmX6cQ7KQ(Fue7eTiKsEVkgEOwE3B(), e);
+            byte[] o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
             // This runs on the converted bytes before they are hashed, so any change it makes to
             // the array changes the digest. This form can therefore differ from ComputeSha256Bytes
             // for the same input.
@@ -120,7 +120,7 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ComputeSha256Base64(object e)
         {
-            byte[] o = (byte[])Lxm0DJivQylmX6cQ7KQ(Fue7eTiKsEVkgEOwE3B(), e);
+            byte[] o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
             HashAlgorithm w;
             try
             {
@@ -137,7 +137,7 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SaveReportToFile(object e)
         {
-            ChunkReader reader = (ChunkReader)MNHPN5y1ZmcyxfoPoAl();
+            ChunkReader reader = (ChunkReader)CollectInventory();
             byte[] data = (byte[])ejukx9y083X1TIj25oW(reader);
             // FileMode.Create overwrites an existing file and truncates it to the new report
             // length.
@@ -154,24 +154,24 @@ namespace App.HardwareIdentity
             // part is empty, the next part is appended without a separator.
             string y = "";
             if (e)
-                y = (string)kGqj9nyOGBuaVwBSn2W();
+                y = (string)GetFirstWmiSerialValue();
             if (o)
             {
                 if (y.Length > 0)
                     y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += ECu6lbyiGH1NrXKhriJ();
+                y += GetRegistryDerivedValue();
             }
             if (w)
             {
                 if (y.Length > 0)
                     y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += Reo35pyyCHoO4yUam46();
+                y += GetAdapterMacAddress();
             }
             if (x)
             {
                 if (y.Length > 0)
                     y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += RdklA9yo9RFkfuN2ZAB();
+                y += GetMachineIdentifier();
             }
             return y;
         }
@@ -183,24 +183,24 @@ namespace App.HardwareIdentity
             // from a different source. The other three parts and the separator are shared with it.
             string y = "";
             if (e)
-                y = (string)yEDGc6yZ4TG7NNi3o9G();
+                y = (string)GetWmiValueWithFallback();
             if (o)
             {
                 if (y.Length > 0)
                     y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += ECu6lbyiGH1NrXKhriJ();
+                y += GetRegistryDerivedValue();
             }
             if (w)
             {
                 if (y.Length > 0)
                     y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += Reo35pyyCHoO4yUam46();
+                y += GetAdapterMacAddress();
             }
             if (x)
             {
                 if (y.Length > 0)
                     y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += RdklA9yo9RFkfuN2ZAB();
+                y += GetMachineIdentifier();
             }
             return y;
         }

@@ -1,0 +1,240 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+
+namespace App.HardwareIdentity
+{
+	internal sealed partial class BigIntegerOps
+	{
+		internal sealed partial class DisplayResources
+		{
+			internal object PrefixText;
+
+			internal object RtvPOVN4wO;
+
+			internal object NameText;
+
+			internal object TagText;
+
+			internal object FourthMarker;
+
+			internal object FifthMarker;
+
+			/// <summary>
+			/// The key holder that vouches for signed payloads. A new one holds no key, so every
+			/// signature check on it fails.
+			/// </summary>
+			internal Builder Fallback;
+
+			/// <summary>
+			/// True after the signed path of ProcessPayload ran, false after the unsigned one.
+			/// </summary>
+			internal bool Flag04;
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public DisplayResources()
+			{
+				// Entries start empty, not null: the callers read their length without a null
+				// check.
+				PrefixText = "";
+				RtvPOVN4wO = "";
+				NameText = "";
+				TagText = "";
+				FourthMarker = "";
+				FifthMarker = "";
+				Fallback = new Builder();
+			}
+
+			/// <summary>
+			/// Builds the document that holds the six entries in one group named after this
+			/// class, each under its field's name. The flags add the key holder's key text and key
+			/// bytes (Base64); with no key loaded these throw.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public ChunkReader BuildReport(bool includeKeyText, bool includeKeyBytes)
+			{
+				ChunkReader report = new ChunkReader();
+				ElementGroup group = new ElementGroup(nameof(DisplayResources));
+				WriteRegistryValue(group, nameof(PrefixText), PrefixText, "");
+				WriteRegistryValue(group, nameof(RtvPOVN4wO), RtvPOVN4wO, "");
+				WriteRegistryValue(group, nameof(NameText), NameText, "");
+				WriteRegistryValue(group, nameof(TagText), TagText, "");
+				WriteRegistryValue(group, nameof(FourthMarker), FourthMarker, "");
+				WriteRegistryValue(group, nameof(FifthMarker), FifthMarker, "");
+				if (includeKeyText)
+				{
+					WriteRegistryValue(group, nameof(Builder.ExportKeyText), ReadHolderName(Fallback), "");
+				}
+				if (includeKeyBytes)
+				{
+					WriteRegistryValue(group, nameof(Builder.KeyBytes), Convert.ToBase64String((byte[])ReadHolderValue(Fallback)), "");
+				}
+				AddGroup(GetGroups(report), group);
+				return report;
+			}
+
+			/// <summary>
+			/// Reads the six entries from the document's group. An entry, or the whole group,
+			/// that is missing reads as empty.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void ReadLicense(ChunkReader reader)
+			{
+				object group = VxMMv97RiBJXrg0N0O3(GetGroups(reader), nameof(DisplayResources));
+				PrefixText = ReadEntry(group, nameof(PrefixText));
+				RtvPOVN4wO = ReadEntry(group, nameof(RtvPOVN4wO));
+				NameText = ReadEntry(group, nameof(NameText));
+				TagText = ReadEntry(group, nameof(TagText));
+				FourthMarker = ReadEntry(group, nameof(FourthMarker));
+				FifthMarker = ReadEntry(group, nameof(FifthMarker));
+			}
+
+			/// <summary>
+			/// Reads the entries of a decoded payload, which must hold the group; a payload
+			/// without it throws, and the callers' catch blocks turn that into a key reset.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void Validate(ChunkReader reader)
+			{
+				if (VxMMv97RiBJXrg0N0O3(GetGroups(reader), nameof(DisplayResources)) == null)
+				{
+					throw new InvalidDataException();
+				}
+				ReadLicense(reader);
+			}
+
+			/// <summary>
+			/// The document of BuildReport(false, false), saved as text and encoded with the
+			/// transform that ReadPayload and the other loaders decode.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public byte[] SToevaonOf()
+			{
+				MemoryStream text = new MemoryStream();
+				StreamWriter writer = new StreamWriter(text);
+				SaveReport(BuildReport(false, false), writer);
+				byte[] data = text.ToArray();
+				MemoryStream input = new MemoryStream();
+				Uh8XIQ7JK6dIcmFEdK0(input, data, 0, data.Length);
+				return (byte[])EncodeDocument(new BigIntegerOps(), input, true);
+			}
+
+			/// <summary>
+			/// The path of value relative to the folder of basePath, with backslashes, for
+			/// UnwrapValue to join back. A value that is not a rooted path (such as one starting
+			/// with '&lt;'), one with no folder in common with basePath, or one the path calls
+			/// reject stays as it is.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static string GetRelativePath(string basePath, string value)
+			{
+				try
+				{
+					if (ColorCodec.GetCharAt(value, 0) == '<' || !dWb2cY7PCTlD6Ps8KX0(value))
+					{
+						return value;
+					}
+					char[] separators = new char[] { '\\', '/' };
+					string[] from = ((string)lKvQpn7NZcqo5rkPyYB(Path.GetFullPath(basePath))).Split(separators, StringSplitOptions.RemoveEmptyEntries);
+					string[] to = value.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+					int common = 0;
+					while (common < from.Length && common < to.Length && string.Equals(from[common], to[common], StringComparison.OrdinalIgnoreCase))
+					{
+						common++;
+					}
+					if (common == 0)
+					{
+						return value;
+					}
+					string[] parts = new string[from.Length - common + to.Length - common];
+					for (int i = 0; i < from.Length - common; i++)
+					{
+						parts[i] = "..";
+					}
+					Array.Copy(to, common, parts, from.Length - common, to.Length - common);
+					return string.Join("\\", parts);
+				}
+				catch
+				{
+					return value;
+				}
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object ReadEntry(object group, object key) => group == null ? "" : (TLx9Lr7pL0V69CR4YNv(group, key) ?? "");
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static void SaveReport(object report, object writer)
+			{
+				((ChunkReader)report).Save((TextWriter)writer);
+				((TextWriter)writer).Flush();
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static void SatE6R79FPPVKlHp2LE(object report, object path)
+			{
+				StreamWriter writer = new StreamWriter((string)path);
+				SaveReport(report, writer);
+				writer.Close();
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static bool dWb2cY7PCTlD6Ps8KX0(object path) => Path.IsPathRooted((string)path);
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object lKvQpn7NZcqo5rkPyYB(object path) => Path.GetDirectoryName((string)path);
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static void Uh8XIQ7JK6dIcmFEdK0(object stream, object buffer, int offset, int count) => ((Stream)stream).Write((byte[])buffer, offset, count);
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static int wLr3nhkZMOjQwX5QDlI(object stream, object buffer, int offset, int count) => ((Stream)stream).Read((byte[])buffer, offset, count);
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static long BG5mmwkoMgjyeTCv1UG(object stream) => ((Stream)stream).Length;
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object EncodeDocument(object instance, object stream, bool flag) => ((BigIntegerOps)instance).CompressStream((MemoryStream)stream, flag);
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object VxMMv97RiBJXrg0N0O3(object groups, object name) => ((ElementGroupCollection)groups)[(string)name];
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static object TLx9Lr7pL0V69CR4YNv(object group, object key) => ((ElementGroup)group).GetValue((string)key);
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal static bool UC1w8ik3DtvQiODlNHi(object cipher, object content, object signature) => ((RsaCipher)cipher).VerifyEncodedHash((byte[])content, (byte[])signature);
+		}
+
+		/// <summary>
+		/// Holds the RSA key that signed licence payloads are checked with. This source has no
+		/// licence key: a new holder's cipher has none, so no signature verifies with it.
+		/// </summary>
+		internal sealed class Builder
+		{
+			private object cipher;
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public Builder()
+			{
+				cipher = new RsaCipher();
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public object CurrentCipher() => cipher;
+
+			/// <summary>
+			/// The public key's modulus; throws while no key is loaded.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public byte[] KeyBytes() => ((RSA)cipher).ExportParameters(false).Modulus;
+
+			/// <summary>
+			/// The public key as XML text; throws while no key is loaded.
+			/// </summary>
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public string ExportKeyText() => ((AsymmetricAlgorithm)cipher).ToXmlString(false);
+		}
+	}
+}
