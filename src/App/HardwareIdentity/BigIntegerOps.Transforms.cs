@@ -51,27 +51,15 @@ namespace App.HardwareIdentity
         /// Inflates raw Deflate data: the bytes of a date code (see EncodeDateBytes).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal byte[] DecryptPayload(MemoryStream stream, bool fromStart)
-        {
-            MemoryStream input = new MemoryStream(ReadRest(stream, fromStart));
-            MemoryStream output = new MemoryStream();
-            using (DeflateStream inflater = new DeflateStream(input, CompressionMode.Decompress))
-                inflater.CopyTo(output);
-            return output.ToArray();
-        }
+        internal byte[] DecryptPayload(MemoryStream stream, bool fromStart) =>
+            ReadAll(new DeflateStream(new MemoryStream(ReadRest(stream, fromStart)), CompressionMode.Decompress));
 
         /// <summary>
         /// Decompresses GZip data: licence documents and compressed text (see CompressStream).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal byte[] DecryptStream(MemoryStream stream, bool fromStart)
-        {
-            MemoryStream input = new MemoryStream(ReadRest(stream, fromStart));
-            MemoryStream output = new MemoryStream();
-            using (GZipStream decompressor = new GZipStream(input, CompressionMode.Decompress))
-                decompressor.CopyTo(output);
-            return output.ToArray();
-        }
+        internal byte[] DecryptStream(MemoryStream stream, bool fromStart) =>
+            ReadAll(new GZipStream(new MemoryStream(ReadRest(stream, fromStart)), CompressionMode.Decompress));
 
         /// <summary>
         /// The encoder DecryptStream undoes: GZip compression.
@@ -111,6 +99,16 @@ namespace App.HardwareIdentity
             MemoryStream rest = new MemoryStream();
             stream.CopyTo(rest);
             return rest.ToArray();
+        }
+
+        // Reads a decompressing stream to its end and closes it.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static byte[] ReadAll(Stream source)
+        {
+            MemoryStream output = new MemoryStream();
+            using (source)
+                source.CopyTo(output);
+            return output.ToArray();
         }
     }
 }
