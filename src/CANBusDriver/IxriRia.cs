@@ -72,7 +72,7 @@ namespace CANBusDriver
                 if (!Enum.TryParse<kAbitTiming>("Abit_" + ((uint)baud >= 1000000 ? (uint)baud / 1000000 + "M" : (uint)baud / 1000 + "K") + "bps", out ab)
                     || !Enum.TryParse<kDbitTiming>(DataBitRateFd.ToString(), out db))
                 {
-                    SmartFrameWork.Console.WriteLine("error baudrate，base baudrate:{0}");
+                    SmartFrameWork.Console.WriteLine(string.Format("error baudrate，base baudrate:{0}", baud));
                 }
 
                 // The FD path returns before the filter fields are set, so FD channels keep the

@@ -238,10 +238,12 @@ namespace App.HardwareIdentity {
 
                 int next;
                 do {
-                    // The terminating character is appended too, and EmitField trims it off when
-                    // it is whitespace.
+                    // The terminating line break is appended too, and EmitField trims it off; the
+                    // end of the input is not appended.
                     next = aDg9rIEFic();
-                    ((StringBuilder)lineBuilder).Append((char)next);
+                    if (next != -1) {
+                        ((StringBuilder)lineBuilder).Append((char)next);
+                    }
                 } while (!IvW9X2oxRR(next));
 
                 EmitField((StringBuilder)lineBuilder);

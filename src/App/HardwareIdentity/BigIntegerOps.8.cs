@@ -56,9 +56,12 @@ namespace App.HardwareIdentity
 					return;
 				}
 				// The writer is closed before the stream under it, so text it still holds is
-				// flushed into an open stream.
+				// flushed into an open stream. A writer that is not a StreamWriter has no stream.
 				CloseWriter(innerWriter);
-				CloseStream(baseStream);
+				if (baseStream != null)
+				{
+					CloseStream(baseStream);
+				}
 				disposed = true;
 				// The finalizer is suppressed only on the explicit path (disposing is true).
 				if (disposing)

@@ -116,6 +116,17 @@ namespace Robotics.Tests
             reader = new BigIntegerOps.DelimitedReader(new StringReader(Text));
             Assert.True(reader.ReadRecord());
             Assert.Equal("Motor", reader.GetName());
+
+            // A comment at the end of the input, with no line break after it.
+            reader = new BigIntegerOps.DelimitedReader(new StringReader("[S]\nk=v ; note"));
+            reader.ReadValue();
+            reader.ReadValue();
+            Assert.Equal("note", reader.GetComment());
+            reader = new BigIntegerOps.DelimitedReader(new StringReader("[S]\nk=v\n; last"));
+            reader.ReadValue();
+            reader.ReadValue();
+            reader.ReadValue();
+            Assert.Equal("last", reader.GetComment());
         }
 
         [Fact]
@@ -177,6 +188,11 @@ namespace Robotics.Tests
             writer.Dispose2();
             Assert.Equal(BigIntegerOps.WriterState.Closed, writer.State);
             Assert.Throws<InvalidOperationException>(() => writer.WriteHeader("Motor"));
+
+            // A writer that is not a StreamWriter has no stream under it; only the writer closes.
+            var text = new StringWriter();
+            new BigIntegerOps.CsvWriter(text).Dispose();
+            Assert.Throws<ObjectDisposedException>(() => text.Write('x'));
         }
 
         [Theory]
