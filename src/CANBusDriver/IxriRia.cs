@@ -43,9 +43,8 @@ namespace CANBusDriver
 
             bool fd_type_low = (dtype == 38) || (dtype == 39) || (dtype == 40);
             bool fd_type_high = (dtype == 42) || (dtype == 41) || (dtype == 43);
-            // IsFD is set here as a side effect, but Connect reads IsFD before it calls this
-            // method, so on the first Connect the baud rate decision uses whatever IsFD held
-            // before.
+            // IsFD is set here as a side effect; Connect sets it from the same types before it
+            // reads it, so both lists must stay in step.
             IsFD = fd_type_high | fd_type_low;
 
             // Cloud and network devices get an all-zero config; their link settings go through the
@@ -557,6 +556,10 @@ namespace CANBusDriver
 
             bool bFdDevice = (dtype == 42) || (dtype == 41) || (dtype == 43);
 
+            // IsFD is set from the same device types as in GetInitConfig, before the baud rate
+            // decision below reads it.
+            IsFD = bFdDevice || (dtype == 38) || (dtype == 39) || (dtype == 40);
+
             // Cloud devices have no property interface, so termination, standard, rate and network
             // settings are skipped for them.
             if (!m_bCloud)
@@ -566,6 +569,8 @@ namespace CANBusDriver
                 if (dev_handle == IntPtr.Zero)
                 {
                     SmartFrameWork.Console.WriteLine("Get IProperty Fail!");
+                    ZLGCAN.Method.QUABENO_CloseDevice(device_handle_);
+                    device_handle_ = 0;
                     return CANStatus.ERROR_UNKNOWN;
                 }
 
@@ -612,6 +617,8 @@ namespace CANBusDriver
             if (channel_handle_ == 0)
             {
                 SmartFrameWork.Console.WriteLine("Init CAN Fail!");
+                ZLGCAN.Method.QUABENO_CloseDevice(device_handle_);
+                device_handle_ = 0;
                 return CANStatus.ERROR_BUSPASSIVE;
             }
 
@@ -625,13 +632,15 @@ namespace CANBusDriver
             if (ZLGCAN.Method.QUABENO_StartCAN(channel_handle_) != 1)
             {
                 SmartFrameWork.Console.WriteLine("start can fail!");
+                ZLGCAN.Method.QUABENO_CloseDevice(device_handle_);
+                device_handle_ = 0;
                 return CANStatus.ERROR_UNKNOWN;
             }
 
             m_bStart = true;
 
-            // A receive thread from an earlier Connect is kept and only gets the new channel
-            // handle, so the AddData handlers are attached once.
+            // A receive thread from an earlier Connect is kept, gets the new channel handle and
+            // starts again, so the AddData handlers are attached once.
             if (recv_data_thread_ == null)
             {
                 recv_data_thread_ = new ZLGCAN.recvdatathread();
@@ -648,6 +657,7 @@ namespace CANBusDriver
             else
             {
                 recv_data_thread_.setChannelHandle(channel_handle_);
+                recv_data_thread_.setStart(m_bStart);
             }
 
             Connected = true;
@@ -663,7 +673,11 @@ namespace CANBusDriver
             if (bOpenFlag)
             {
                 ZLGCAN.Method.QUABENO_CloseDevice(device_handle_);
+                device_handle_ = 0;
             }
+
+            // The receive thread stops with the channel; the next Connect starts it again.
+            recv_data_thread_?.setStart(false);
 
             bCloudConFlag = ZLGCAN.Method.ZCLOUD_IsConnected();
             if (bCloudConFlag)
@@ -712,9 +726,9 @@ namespace CANBusDriver
                 {
                     can_data = default;
 
-                    // IsEFF reads bit 31 of msg.Id, so an extended frame must arrive with that bit
-                    // already set; RTR and error flags are always sent as 0.
-                    can_data.frame.can_id = MakeCanId(msg.Id, IsEFF(msg.Id), 0, 0);
+                    // A frame is sent as extended when its MSGTYPE says so or bit 31 of msg.Id is
+                    // set, and as remote when its MSGTYPE says so; the error flag is always sent as 0.
+                    can_data.frame.can_id = MakeCanId(msg.Id, IsEFF(msg.Id) || (msg.MSGTYPE & CANMessageType.EXTENDED) != 0, (msg.MSGTYPE & CANMessageType.REMOTE_FRAME) != 0 ? 1 : 0, 0);
 
                     can_data.frame.data = new Byte[8];
 
@@ -731,7 +745,7 @@ namespace CANBusDriver
                 {
                     canfd_data = default;
 
-                    canfd_data.frame.can_id = MakeCanId(msg.Id, IsEFF(msg.Id), 0, 0);
+                    canfd_data.frame.can_id = MakeCanId(msg.Id, IsEFF(msg.Id) || (msg.MSGTYPE & CANMessageType.EXTENDED) != 0, 0, 0);
 
                     canfd_data.frame.data = new Byte[64];
 

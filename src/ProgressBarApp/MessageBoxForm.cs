@@ -673,7 +673,8 @@ namespace ProgressBarApp
 					SetBellShape(linearGradientBrush, 0.7f);
 				}
 				FillRect(GetGraphics(e), linearGradientBrush, clientRectangle);
-				new SolidBrush(GetForeColor(this));
+				linearGradientBrush.Dispose();
+				new SolidBrush(GetForeColor(this)).Dispose();
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -203,9 +203,9 @@ namespace App.HardwareIdentity {
                     case ' ':
                         // Blank characters are consumed and the next value is read recursively, so
                         // a long run of blanks nests one call per character. The recursive result
-                        // is ignored, so end of input reached after blanks still returns true.
+                        // is returned, so end of input reached after blanks returns false.
                         Juf9cTxaql();
-                        TryReadValue();
+                        result = TryReadValue();
                         break;
 
                     case '\n':

@@ -63,6 +63,7 @@ namespace App.HardwareIdentity
 					CloseStream(baseStream);
 				}
 				disposed = true;
+				state = BigIntegerOps.WriterState.Closed;
 				// The finalizer is suppressed only on the explicit path (disposing is true).
 				if (disposing)
 				{
@@ -115,8 +116,8 @@ namespace App.HardwareIdentity
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			private void ThrowIfDisposed()
 			{
-				// This checks the writer state, not the disposed flag. A writer that has been
-				// disposed but whose state is not Closed still passes.
+				// This checks the writer state, not the disposed flag; both Dispose and Dispose2
+				// set the state to Closed.
 				if (state == BigIntegerOps.WriterState.Closed)
 				{
 					throw new InvalidOperationException(StringTable.StringLookup.GetString(3532));
@@ -390,9 +391,9 @@ namespace App.HardwareIdentity
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			public void Insert2(int index, object key, object value)
 			{
-				// An index equal to Count is allowed and appends at the end. Larger values are
-				// rejected before either store changes.
-				if (index > Count)
+				// An index equal to Count is allowed and appends at the end. Larger or negative
+				// values are rejected before either store changes.
+				if (index > Count || index < 0)
 				{
 					throw new ArgumentOutOfRangeException(StringTable.StringLookup.GetString(3582));
 				}

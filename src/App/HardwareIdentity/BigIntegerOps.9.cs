@@ -65,8 +65,11 @@ namespace App.HardwareIdentity {
                     byte[] data = SToevaonOf();
                     // FileMode.Create truncates any existing file at path.
                     FileStream stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
-                    Uh8XIQ7JK6dIcmFEdK0(stream, data, 0, data.Length);
-                    CsvWriter.CloseStream(stream);
+                    try {
+                        Uh8XIQ7JK6dIcmFEdK0(stream, data, 0, data.Length);
+                    } finally {
+                        CsvWriter.CloseStream(stream);
+                    }
                 } else {
                     SatE6R79FPPVKlHp2LE(BuildReport(false, false), path);
                 }

@@ -226,7 +226,7 @@ namespace App.HardwareIdentity
 			{
 				// The containment check is done on the table before adding, so a rejected item
 				// leaves the collection unchanged.
-				if (ContainsGroup(groups, item))
+				if (ContainsGroup(groups, GetGroupName(item)))
 				{
 					throw new ArgumentException(StringTable.StringLookup.GetString(3338));
 				}

@@ -142,8 +142,14 @@ namespace App.HardwareIdentity
             // FileMode.Create overwrites an existing file and truncates it to the new report
             // length.
             System.IO.FileStream stream = new FileStream((string)e, FileMode.Create, FileAccess.ReadWrite);
-            stream.Write(data, 0, data.Length);
-            stream.Close();
+            try
+            {
+                stream.Write(data, 0, data.Length);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -110,12 +110,15 @@ namespace Robotics.Tests
         }
 
         [Theory]
-        [InlineData(21, 0x123u, false, 0x123u, CANMessageType.MESSAGE_TYPE_STANDARD)]
-        [InlineData(21, 0x80000456u, false, 0x456u, CANMessageType.EXTENDED)]
-        [InlineData(21, 0x40000789u, false, 0x789u, CANMessageType.REMOTE_FRAME)]
-        [InlineData(41, 0x80000ABCu, true, 0xABCu, CANMessageType.EXTENDED | CANMessageType.FDF)]
-        public void Write_OtherStartedChannelReceivesTheFrame(int type, uint id, bool fd, uint receivedId, CANMessageType receivedType)
+        [InlineData(21, 0x123u, CANMessageType.MESSAGE_TYPE_STANDARD, 0x123u, CANMessageType.MESSAGE_TYPE_STANDARD)]
+        [InlineData(21, 0x80000456u, CANMessageType.MESSAGE_TYPE_STANDARD, 0x456u, CANMessageType.EXTENDED)]
+        [InlineData(21, 0x40000789u, CANMessageType.MESSAGE_TYPE_STANDARD, 0x789u, CANMessageType.REMOTE_FRAME)]
+        [InlineData(21, 0x1234567u, CANMessageType.EXTENDED | CANMessageType.REMOTE_FRAME, 0x1234567u, CANMessageType.EXTENDED | CANMessageType.REMOTE_FRAME)]
+        [InlineData(41, 0x80000ABCu, CANMessageType.FDF, 0xABCu, CANMessageType.EXTENDED | CANMessageType.FDF)]
+        [InlineData(41, 0x1234567u, CANMessageType.EXTENDED | CANMessageType.FDF, 0x1234567u, CANMessageType.EXTENDED | CANMessageType.FDF)]
+        public void Write_OtherStartedChannelReceivesTheFrame(int type, uint id, CANMessageType sentType, uint receivedId, CANMessageType receivedType)
         {
+            bool fd = (sentType & CANMessageType.FDF) != 0;
             IxriRiaProvider provider = new IxriRiaProvider();
             CANDriver sender = Open(provider, 0, type, 10, CANBaudrate.CANBaudrate_500K, fd);
             CANDriver receiver = Open(provider, 1, type, 10, CANBaudrate.CANBaudrate_500K, fd);
@@ -126,7 +129,7 @@ namespace Robotics.Tests
             Assert.Equal(CANStatus.ERROR_OK, receiver.Connect());
             Assert.Equal(CANStatus.ERROR_OK, sender.Connect());
             byte[] data = Enumerable.Range(1, fd ? 12 : 3).Select(i => (byte)i).ToArray();
-            CANFrame frame = new CANFrame { Id = id, Data = data, Length = 12, MSGTYPE = fd ? CANMessageType.FDF : CANMessageType.MESSAGE_TYPE_STANDARD };
+            CANFrame frame = new CANFrame { Id = id, Data = data, Length = 12, MSGTYPE = sentType };
 
             Assert.Equal(CANStatus.ERROR_OK, sender.Write(frame));
             Assert.Same(frame, sent.Take());
