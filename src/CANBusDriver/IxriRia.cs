@@ -722,13 +722,16 @@ namespace CANBusDriver
             {
                 bool bFd = (msg.MSGTYPE & CANMessageType.FDF) != 0;
 
+                // A frame is sent as extended when its MSGTYPE says so or bit 31 of msg.Id is set.
+                bool bEff = IsEFF(msg.Id) || (msg.MSGTYPE & CANMessageType.EXTENDED) != 0;
+
                 if (!bFd)
                 {
                     can_data = default;
 
-                    // A frame is sent as extended when its MSGTYPE says so or bit 31 of msg.Id is
-                    // set, and as remote when its MSGTYPE says so; the error flag is always sent as 0.
-                    can_data.frame.can_id = MakeCanId(msg.Id, IsEFF(msg.Id) || (msg.MSGTYPE & CANMessageType.EXTENDED) != 0, (msg.MSGTYPE & CANMessageType.REMOTE_FRAME) != 0 ? 1 : 0, 0);
+                    // A classic frame is sent as remote when its MSGTYPE says so; the error flag is
+                    // always sent as 0.
+                    can_data.frame.can_id = MakeCanId(msg.Id, bEff, (msg.MSGTYPE & CANMessageType.REMOTE_FRAME) != 0 ? 1 : 0, 0);
 
                     can_data.frame.data = new Byte[8];
 
@@ -745,7 +748,7 @@ namespace CANBusDriver
                 {
                     canfd_data = default;
 
-                    canfd_data.frame.can_id = MakeCanId(msg.Id, IsEFF(msg.Id) || (msg.MSGTYPE & CANMessageType.EXTENDED) != 0, 0, 0);
+                    canfd_data.frame.can_id = MakeCanId(msg.Id, bEff, 0, 0);
 
                     canfd_data.frame.data = new Byte[64];
 
