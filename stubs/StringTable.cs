@@ -14,11 +14,6 @@ namespace StringTable
             return GetString(id);
         }
 
-        internal static string iAGT7PZUW(int id)
-        {
-            return GetString(id);
-        }
-
         // Not a string: the digest ColorCodec.TransformValue takes of hardware values (MD5).
         internal static object Resolve(object bytes)
         {

@@ -138,7 +138,7 @@ namespace App.HardwareIdentity {
                 // An empty array is rejected because the first element is used in error messages;
                 // a null array throws NullReferenceException here.
                 if (value.Length < 1) {
-                    throw new ArgumentException(StringTable.StringLookup.iAGT7PZUW(3066));
+                    throw new ArgumentException(StringTable.StringLookup.GetString(3066));
                 }
 
                 i1aW7WAjle = value;
@@ -280,7 +280,7 @@ namespace App.HardwareIdentity {
                     // The message shows only the first separator character, even when several are
                     // configured.
                     if (IvW9X2oxRR(next)) {
-                        throw new UnexpectedCharacterException(this, string.Format(StringTable.StringLookup.iAGT7PZUW(3138), ((char[])i1aW7WAjle)[0]));
+                        throw new UnexpectedCharacterException(this, string.Format(StringTable.StringLookup.GetString(3138), ((char[])i1aW7WAjle)[0]));
                     }
 
                     ((StringBuilder)fieldBuilder).Append((char)aDg9rIEFic());

@@ -26,7 +26,7 @@ namespace App.HardwareIdentity
         /// Reverses the bytes in place.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void IUwe8UiF5s6RlXjpl2K(object bytes) =>
+        internal static void ReverseBytes(object bytes) =>
             Array.Reverse((byte[])bytes);
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace App.HardwareIdentity
         /// The bytes of a document saved as text.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ejukx9y083X1TIj25oW(object report)
+        internal static object SaveReportToBytes(object report)
         {
             MemoryStream stream = new MemoryStream();
             DisplayResources.SaveReport(report, new StreamWriter(stream));

@@ -11,7 +11,7 @@ namespace App.HardwareIdentity
 		{
 			internal object PrefixText;
 
-			internal object RtvPOVN4wO;
+			internal object FirstMarker;
 
 			internal object NameText;
 
@@ -30,7 +30,7 @@ namespace App.HardwareIdentity
 			/// <summary>
 			/// True after the signed path of ProcessPayload ran, false after the unsigned one.
 			/// </summary>
-			internal bool Flag04;
+			internal bool LoadedAsSigned;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public DisplayResources()
@@ -38,7 +38,7 @@ namespace App.HardwareIdentity
 				// Entries start empty, not null: the callers read their length without a null
 				// check.
 				PrefixText = "";
-				RtvPOVN4wO = "";
+				FirstMarker = "";
 				NameText = "";
 				TagText = "";
 				FourthMarker = "";
@@ -56,19 +56,19 @@ namespace App.HardwareIdentity
 			{
 				ChunkReader report = new ChunkReader();
 				ElementGroup group = new ElementGroup(nameof(DisplayResources));
-				WriteRegistryValue(group, nameof(PrefixText), PrefixText, "");
-				WriteRegistryValue(group, nameof(RtvPOVN4wO), RtvPOVN4wO, "");
-				WriteRegistryValue(group, nameof(NameText), NameText, "");
-				WriteRegistryValue(group, nameof(TagText), TagText, "");
-				WriteRegistryValue(group, nameof(FourthMarker), FourthMarker, "");
-				WriteRegistryValue(group, nameof(FifthMarker), FifthMarker, "");
+				SetGroupEntry(group, nameof(PrefixText), PrefixText, "");
+				SetGroupEntry(group, nameof(FirstMarker), FirstMarker, "");
+				SetGroupEntry(group, nameof(NameText), NameText, "");
+				SetGroupEntry(group, nameof(TagText), TagText, "");
+				SetGroupEntry(group, nameof(FourthMarker), FourthMarker, "");
+				SetGroupEntry(group, nameof(FifthMarker), FifthMarker, "");
 				if (includeKeyText)
 				{
-					WriteRegistryValue(group, nameof(Builder.ExportKeyText), ReadHolderName(Fallback), "");
+					SetGroupEntry(group, nameof(Builder.ExportKeyText), ReadHolderName(Fallback), "");
 				}
 				if (includeKeyBytes)
 				{
-					WriteRegistryValue(group, nameof(Builder.KeyBytes), Convert.ToBase64String((byte[])ReadHolderValue(Fallback)), "");
+					SetGroupEntry(group, nameof(Builder.KeyBytes), Convert.ToBase64String((byte[])ReadHolderValue(Fallback)), "");
 				}
 				AddGroup(GetGroups(report), group);
 				return report;
@@ -81,9 +81,9 @@ namespace App.HardwareIdentity
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public void ReadLicense(ChunkReader reader)
 			{
-				object group = VxMMv97RiBJXrg0N0O3(GetGroups(reader), nameof(DisplayResources));
+				object group = FindGroup(GetGroups(reader), nameof(DisplayResources));
 				PrefixText = ReadEntry(group, nameof(PrefixText));
-				RtvPOVN4wO = ReadEntry(group, nameof(RtvPOVN4wO));
+				FirstMarker = ReadEntry(group, nameof(FirstMarker));
 				NameText = ReadEntry(group, nameof(NameText));
 				TagText = ReadEntry(group, nameof(TagText));
 				FourthMarker = ReadEntry(group, nameof(FourthMarker));
@@ -97,7 +97,7 @@ namespace App.HardwareIdentity
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public void Validate(ChunkReader reader)
 			{
-				if (VxMMv97RiBJXrg0N0O3(GetGroups(reader), nameof(DisplayResources)) == null)
+				if (FindGroup(GetGroups(reader), nameof(DisplayResources)) == null)
 				{
 					throw new InvalidDataException();
 				}
@@ -109,14 +109,14 @@ namespace App.HardwareIdentity
 			/// transform that ReadPayload and the other loaders decode.
 			/// </summary>
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public byte[] SToevaonOf()
+			public byte[] BuildEncodedReport()
 			{
 				MemoryStream text = new MemoryStream();
 				StreamWriter writer = new StreamWriter(text);
 				SaveReport(BuildReport(false, false), writer);
 				byte[] data = text.ToArray();
 				MemoryStream input = new MemoryStream();
-				Uh8XIQ7JK6dIcmFEdK0(input, data, 0, data.Length);
+				WriteToStream(input, data, 0, data.Length);
 				return (byte[])EncodeDocument(new BigIntegerOps(), input, true);
 			}
 
@@ -131,12 +131,12 @@ namespace App.HardwareIdentity
 			{
 				try
 				{
-					if (ColorCodec.GetCharAt(value, 0) == '<' || !dWb2cY7PCTlD6Ps8KX0(value))
+					if (ColorCodec.GetCharAt(value, 0) == '<' || !IsPathRooted(value))
 					{
 						return value;
 					}
 					char[] separators = new char[] { '\\', '/' };
-					string[] from = ((string)lKvQpn7NZcqo5rkPyYB(Path.GetFullPath(basePath))).Split(separators, StringSplitOptions.RemoveEmptyEntries);
+					string[] from = ((string)GetDirectoryName(Path.GetFullPath(basePath))).Split(separators, StringSplitOptions.RemoveEmptyEntries);
 					string[] to = value.Split(separators, StringSplitOptions.RemoveEmptyEntries);
 					int common = 0;
 					while (common < from.Length && common < to.Length && string.Equals(from[common], to[common], StringComparison.OrdinalIgnoreCase))
@@ -162,7 +162,7 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object ReadEntry(object group, object key) => group == null ? "" : (TLx9Lr7pL0V69CR4YNv(group, key) ?? "");
+			internal static object ReadEntry(object group, object key) => group == null ? "" : (GetGroupValue(group, key) ?? "");
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static void SaveReport(object report, object writer)
@@ -172,7 +172,7 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void SatE6R79FPPVKlHp2LE(object report, object path)
+			internal static void SaveReportToPath(object report, object path)
 			{
 				StreamWriter writer = new StreamWriter((string)path);
 				SaveReport(report, writer);
@@ -180,31 +180,31 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static bool dWb2cY7PCTlD6Ps8KX0(object path) => Path.IsPathRooted((string)path);
+			internal static bool IsPathRooted(object path) => Path.IsPathRooted((string)path);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object lKvQpn7NZcqo5rkPyYB(object path) => Path.GetDirectoryName((string)path);
+			internal static object GetDirectoryName(object path) => Path.GetDirectoryName((string)path);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void Uh8XIQ7JK6dIcmFEdK0(object stream, object buffer, int offset, int count) => ((Stream)stream).Write((byte[])buffer, offset, count);
+			internal static void WriteToStream(object stream, object buffer, int offset, int count) => ((Stream)stream).Write((byte[])buffer, offset, count);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static int wLr3nhkZMOjQwX5QDlI(object stream, object buffer, int offset, int count) => ((Stream)stream).Read((byte[])buffer, offset, count);
+			internal static int ReadFromStream(object stream, object buffer, int offset, int count) => ((Stream)stream).Read((byte[])buffer, offset, count);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static long BG5mmwkoMgjyeTCv1UG(object stream) => ((Stream)stream).Length;
+			internal static long GetStreamLength(object stream) => ((Stream)stream).Length;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object EncodeDocument(object instance, object stream, bool flag) => ((BigIntegerOps)instance).CompressStream((MemoryStream)stream, flag);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object VxMMv97RiBJXrg0N0O3(object groups, object name) => ((ElementGroupCollection)groups)[(string)name];
+			internal static object FindGroup(object groups, object name) => ((ElementGroupCollection)groups)[(string)name];
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static object TLx9Lr7pL0V69CR4YNv(object group, object key) => ((ElementGroup)group).GetValue((string)key);
+			internal static object GetGroupValue(object group, object key) => ((ElementGroup)group).GetValue((string)key);
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static bool UC1w8ik3DtvQiODlNHi(object cipher, object content, object signature) => ((RsaCipher)cipher).VerifyEncodedHash((byte[])content, (byte[])signature);
+			internal static bool VerifySignature(object cipher, object content, object signature) => ((RsaCipher)cipher).VerifyEncodedHash((byte[])content, (byte[])signature);
 		}
 
 		/// <summary>

@@ -13,135 +13,135 @@ namespace App.HardwareIdentity
         {
             ChunkReader report = new ChunkReader();
 
-            ManagementClass firstSearcher = new ManagementClass(StringTable.StringLookup.iAGT7PZUW(894));
+            ManagementClass firstSearcher = new ManagementClass(StringTable.StringLookup.GetString(894));
             ManagementObjectCollection firstInstances = firstSearcher.GetInstances();
             // Only the first instance is recorded because of the break. If the class has no
             // instances, no group is added and the report simply lacks this section.
             foreach (ManagementObject item in firstInstances)
             {
-                ElementGroup group = new ElementGroup(StringTable.StringLookup.iAGT7PZUW(918));
+                ElementGroup group = new ElementGroup(StringTable.StringLookup.GetString(918));
                 // A missing or null property value is stored as an empty string, so every group
                 // always has all of its fields.
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(958), item.Properties[StringTable.StringLookup.iAGT7PZUW(958)].Value?.ToString() ?? "", "");
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(976), item.Properties[StringTable.StringLookup.iAGT7PZUW(976)].Value?.ToString() ?? "", "");
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(930), item.Properties[StringTable.StringLookup.GetString(930)].Value?.ToString() ?? "", "");
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(958), item.Properties[StringTable.StringLookup.GetString(958)].Value?.ToString() ?? "", "");
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(976), item.Properties[StringTable.StringLookup.GetString(976)].Value?.ToString() ?? "", "");
                 // Groups are appended in query order (first, second, third class). Changing that
                 // order changes the report bytes and anything hashed from them.
                 AddGroup(GetGroups(report), group);
                 break;
             }
 
-            ManagementClass secondSearcher = new ManagementClass(StringTable.StringLookup.iAGT7PZUW(1014));
+            ManagementClass secondSearcher = new ManagementClass(StringTable.StringLookup.GetString(1014));
             ManagementObjectCollection secondInstances = secondSearcher.GetInstances();
             foreach (ManagementObject item in secondInstances)
             {
-                ElementGroup group = new ElementGroup(StringTable.StringLookup.iAGT7PZUW(1048));
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
+                ElementGroup group = new ElementGroup(StringTable.StringLookup.GetString(1048));
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(930), item.Properties[StringTable.StringLookup.GetString(930)].Value?.ToString() ?? "", "");
                 AddGroup(GetGroups(report), group);
                 break;
             }
 
-            ManagementClass thirdSearcher = new ManagementClass(StringTable.StringLookup.iAGT7PZUW(1062));
+            ManagementClass thirdSearcher = new ManagementClass(StringTable.StringLookup.GetString(1062));
             ManagementObjectCollection thirdInstances = thirdSearcher.GetInstances();
             foreach (ManagementObject item in thirdInstances)
             {
-                ElementGroup group = new ElementGroup(StringTable.StringLookup.iAGT7PZUW(1096));
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(930), item.Properties[StringTable.StringLookup.iAGT7PZUW(930)].Value?.ToString() ?? "", "");
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(1118), item.Properties[StringTable.StringLookup.iAGT7PZUW(1118)].Value?.ToString() ?? "", "");
-                DisplayResources.WriteRegistryValue(group, StringTable.StringLookup.iAGT7PZUW(1130), item.Properties[StringTable.StringLookup.iAGT7PZUW(1130)].Value?.ToString() ?? "", "");
+                ElementGroup group = new ElementGroup(StringTable.StringLookup.GetString(1096));
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(930), item.Properties[StringTable.StringLookup.GetString(930)].Value?.ToString() ?? "", "");
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(1118), item.Properties[StringTable.StringLookup.GetString(1118)].Value?.ToString() ?? "", "");
+                DisplayResources.SetGroupEntry(group, StringTable.StringLookup.GetString(1130), item.Properties[StringTable.StringLookup.GetString(1130)].Value?.ToString() ?? "", "");
                 AddGroup(GetGroups(report), group);
                 break;
             }
 
-            MemoryStream MemoryStreamObj = new MemoryStream();
-            StreamWriter Sw = new StreamWriter(MemoryStreamObj);
-            DisplayResources.SaveReport(report, Sw);
-            return MemoryStreamObj.ToArray();
+            MemoryStream stream = new MemoryStream();
+            StreamWriter writer = new StreamWriter(stream);
+            DisplayResources.SaveReport(report, writer);
+            return stream.ToArray();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string ComputeSha256Hex(object e)
+        public static string ComputeSha256Hex(object text)
         {
-            byte[] o;
-            HashAlgorithm w;
+            byte[] bytes;
+            HashAlgorithm algorithm;
             // The SHA-256 methods below all hash bytes produced by the same conversion of the
             // input, so each output form describes the same digest of the same input.
-            o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
+            bytes = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), text);
             try
             {
                 // If creating the CryptoServiceProvider throws, the managed implementation is used
                 // instead. Both compute the same SHA-256 digest, so the result does not depend on
                 // which one was created.
-                w = new System.Security.Cryptography.SHA256CryptoServiceProvider();
+                algorithm = new System.Security.Cryptography.SHA256CryptoServiceProvider();
             }
             catch
             {
-                w = new System.Security.Cryptography.SHA256Managed();
+                algorithm = new System.Security.Cryptography.SHA256Managed();
             }
-            var x = w.ComputeHash(o);
+            var digest = algorithm.ComputeHash(bytes);
             // BitConverter.ToString writes uppercase hex pairs joined by hyphens. A 32-byte digest
             // gives 95 characters ("AB-CD-…"), not a plain 64-character hex string.
-            return BitConverter.ToString(x);
+            return BitConverter.ToString(digest);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static byte[] ComputeSha256Bytes(object e)
+        public static byte[] ComputeSha256Bytes(object text)
         {
-            byte[] o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
-            HashAlgorithm w;
+            byte[] bytes = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), text);
+            HashAlgorithm algorithm;
             try
             {
-                w = new System.Security.Cryptography.SHA256CryptoServiceProvider();
+                algorithm = new System.Security.Cryptography.SHA256CryptoServiceProvider();
             }
             catch
             {
-                w = new System.Security.Cryptography.SHA256Managed();
+                algorithm = new System.Security.Cryptography.SHA256Managed();
             }
-            return w.ComputeHash(o);
+            return algorithm.ComputeHash(bytes);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static byte[] ComputeSha256Digest(object e)
+        public static byte[] ComputeSha256Digest(object text)
         {
-            byte[] o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
+            byte[] bytes = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), text);
             // This runs on the converted bytes before they are hashed, so any change it makes to
             // the array changes the digest. This form can therefore differ from ComputeSha256Bytes
             // for the same input.
-            IUwe8UiF5s6RlXjpl2K(o);
-            HashAlgorithm w;
+            ReverseBytes(bytes);
+            HashAlgorithm algorithm;
             try
             {
-                w = new System.Security.Cryptography.SHA256CryptoServiceProvider();
+                algorithm = new System.Security.Cryptography.SHA256CryptoServiceProvider();
             }
             catch
             {
-                w = new System.Security.Cryptography.SHA256Managed();
+                algorithm = new System.Security.Cryptography.SHA256Managed();
             }
-            return w.ComputeHash(o);
+            return algorithm.ComputeHash(bytes);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string ComputeSha256Base64(object e)
+        public static string ComputeSha256Base64(object text)
         {
-            byte[] o = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), e);
-            HashAlgorithm w;
+            byte[] bytes = (byte[])ColorCodec.EncodeText(ColorCodec.GetUnicodeEncoding(), text);
+            HashAlgorithm algorithm;
             try
             {
-                w = new System.Security.Cryptography.SHA256CryptoServiceProvider();
+                algorithm = new System.Security.Cryptography.SHA256CryptoServiceProvider();
             }
             catch
             {
-                w = new System.Security.Cryptography.SHA256Managed();
+                algorithm = new System.Security.Cryptography.SHA256Managed();
             }
-            var x = w.ComputeHash(o);
+            var digest = algorithm.ComputeHash(bytes);
             // A 32-byte digest always encodes to 44 Base64 characters, ending in a single '='.
-            return Convert.ToBase64String(x);
+            return Convert.ToBase64String(digest);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void SaveReportToFile(object e)
+        public static void SaveReportToFile(object path)
         {
             ChunkReader reader = (ChunkReader)CollectInventory();
-            byte[] data = (byte[])ejukx9y083X1TIj25oW(reader);
+            byte[] data = (byte[])SaveReportToBytes(reader);
             // FileMode.Create overwrites an existing file and truncates it to the new report
             // length.
-            System.IO.FileStream stream = new FileStream((string)e, FileMode.Create, FileAccess.ReadWrite);
+            System.IO.FileStream stream = new FileStream((string)path, FileMode.Create, FileAccess.ReadWrite);
             try
             {
                 stream.Write(data, 0, data.Length);
@@ -153,62 +153,62 @@ namespace App.HardwareIdentity
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string BuildSelectorText(bool e, bool o, bool w, bool x)
+        internal static string BuildSelectorText(bool useFirst, bool useSecond, bool useThird, bool useFourth)
         {
             // The separator goes only between parts that are already present, so there is never a
             // leading or trailing separator. With all flags false the result is "". If a selected
             // part is empty, the next part is appended without a separator.
-            string y = "";
-            if (e)
-                y = (string)GetFirstWmiSerialValue();
-            if (o)
+            string result = "";
+            if (useFirst)
+                result = GetFirstWmiSerialValue();
+            if (useSecond)
             {
-                if (y.Length > 0)
-                    y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += GetRegistryDerivedValue();
+                if (result.Length > 0)
+                    result += StringTable.StringLookup.GetString(1156);
+                result += GetRegistryDerivedValue();
             }
-            if (w)
+            if (useThird)
             {
-                if (y.Length > 0)
-                    y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += GetAdapterMacAddress();
+                if (result.Length > 0)
+                    result += StringTable.StringLookup.GetString(1156);
+                result += GetAdapterMacAddress();
             }
-            if (x)
+            if (useFourth)
             {
-                if (y.Length > 0)
-                    y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += GetMachineIdentifier();
+                if (result.Length > 0)
+                    result += StringTable.StringLookup.GetString(1156);
+                result += GetMachineIdentifier();
             }
-            return y;
+            return result;
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string BuildFilterText(bool e, bool o, bool w, bool x)
+        internal static string BuildFilterText(bool useFirst, bool useSecond, bool useThird, bool useFourth)
         {
             // This builds the string the same way as BuildSelectorText, but the first part comes
             // from a different source. The other three parts and the separator are shared with it.
-            string y = "";
-            if (e)
-                y = (string)GetWmiValueWithFallback();
-            if (o)
+            string result = "";
+            if (useFirst)
+                result = GetWmiValueWithFallback();
+            if (useSecond)
             {
-                if (y.Length > 0)
-                    y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += GetRegistryDerivedValue();
+                if (result.Length > 0)
+                    result += StringTable.StringLookup.GetString(1156);
+                result += GetRegistryDerivedValue();
             }
-            if (w)
+            if (useThird)
             {
-                if (y.Length > 0)
-                    y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += GetAdapterMacAddress();
+                if (result.Length > 0)
+                    result += StringTable.StringLookup.GetString(1156);
+                result += GetAdapterMacAddress();
             }
-            if (x)
+            if (useFourth)
             {
-                if (y.Length > 0)
-                    y += StringTable.StringLookup.iAGT7PZUW(1156);
-                y += GetMachineIdentifier();
+                if (result.Length > 0)
+                    result += StringTable.StringLookup.GetString(1156);
+                result += GetMachineIdentifier();
             }
-            return y;
+            return result;
         }
     }
 }

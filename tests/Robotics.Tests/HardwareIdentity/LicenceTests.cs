@@ -25,7 +25,7 @@ namespace Robotics.Tests
             Directory.Delete(dir, true);
         }
 
-        private string Document => "[DisplayResources]\nPrefixText=a.bin\nRtvPOVN4wO=<none>\nNameText=" + Path.Combine(dir, "n.bin") + "\n";
+        private string Document => "[DisplayResources]\nPrefixText=a.bin\nFirstMarker=<none>\nNameText=" + Path.Combine(dir, "n.bin") + "\n";
 
         private static byte[] Encode(string text)
         {
@@ -44,9 +44,9 @@ namespace Robotics.Tests
 
         private string Envelope(byte[] signature)
         {
-            return "[" + StringLookup.iAGT7PZUW(12018) + "]\n"
-                + StringLookup.iAGT7PZUW(12066) + "=" + Convert.ToBase64String(Encode(Document)) + "\n"
-                + StringLookup.iAGT7PZUW(12096) + "=" + Convert.ToBase64String(signature) + "\n";
+            return "[" + StringLookup.GetString(12018) + "]\n"
+                + StringLookup.GetString(12066) + "=" + Convert.ToBase64String(Encode(Document)) + "\n"
+                + StringLookup.GetString(12096) + "=" + Convert.ToBase64String(signature) + "\n";
         }
 
         [Fact]
@@ -68,7 +68,7 @@ namespace Robotics.Tests
             var loaded = new BigIntegerOps.DisplayResources();
             loaded.ApplyPathReplacements(doc);
             Assert.Equal(dir + "\\a.bin", loaded.PrefixText);
-            Assert.Equal("<none>", loaded.RtvPOVN4wO);
+            Assert.Equal("<none>", loaded.FirstMarker);
             Assert.Equal(Path.Combine(dir, "n.bin"), loaded.NameText);
             Assert.Equal("", loaded.TagText);
         }
@@ -88,22 +88,22 @@ namespace Robotics.Tests
             var loaded = new BigIntegerOps.DisplayResources();
             loaded.ReadPayload(file);
             Assert.Equal(dir + "\\a.bin", loaded.PrefixText);
-            Assert.Equal("<none>", loaded.RtvPOVN4wO);
+            Assert.Equal("<none>", loaded.FirstMarker);
             loaded.DecompressBuffer(bytes);
             Assert.Equal("a.bin", loaded.PrefixText);
             Assert.Equal("a.bin", Group(loaded.ReadFileReader(file)).GetValue("PrefixText"));
-            Assert.Equal("<none>", Group(loaded.CreateReader(bytes)).GetValue("RtvPOVN4wO"));
+            Assert.Equal("<none>", Group(loaded.CreateReader(bytes)).GetValue("FirstMarker"));
         }
 
         [Fact]
         public void UnsignedPayloadIsDecodedAndValidated()
         {
             var resources = new BigIntegerOps.DisplayResources();
-            resources.Flag04 = true;
+            resources.LoadedAsSigned = true;
             resources.ProcessPayload(Encode(Document), false, new BigIntegerOps.DisplayResources());
             Assert.Equal("a.bin", resources.PrefixText);
             Assert.Equal(Path.Combine(dir, "n.bin"), resources.NameText);
-            Assert.False(resources.Flag04);
+            Assert.False(resources.LoadedAsSigned);
         }
 
         [Theory]
@@ -122,7 +122,7 @@ namespace Robotics.Tests
             if (method == "ProcessSafely") resources.ProcessSafely(payload, true, owner);
             if (method == "LoadFile") resources.LoadFile(file, true, owner);
             Assert.NotSame(holder, resources.Fallback);
-            Assert.True(resources.Flag04);
+            Assert.True(resources.LoadedAsSigned);
             // The refused content is not read.
             Assert.Equal("", resources.PrefixText);
         }
@@ -136,7 +136,7 @@ namespace Robotics.Tests
             BigIntegerOps.Builder holder = resources.Fallback;
             resources.ProcessSafely(payload, true, resources);
             Assert.NotSame(holder, resources.Fallback);
-            Assert.False(resources.Flag04);
+            Assert.False(resources.LoadedAsSigned);
             holder = resources.Fallback;
             resources.LoadFile(Path.Combine(dir, "missing.lic"), true, resources);
             Assert.NotSame(holder, resources.Fallback);

@@ -91,11 +91,11 @@ namespace App.HardwareIdentity
 			// every requested name.
 			if (value == null)
 			{
-				DisplayResources.WriteRegistryValue(group, name, "", "");
+				DisplayResources.SetGroupEntry(group, name, "", "");
 			}
 			else
 			{
-				DisplayResources.WriteRegistryValue(group, name, value.ToString(), "");
+				DisplayResources.SetGroupEntry(group, name, value.ToString(), "");
 			}
 		}
 
@@ -189,9 +189,9 @@ namespace App.HardwareIdentity
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string EncryptToText(object @byte, object key)
+		public static string EncryptToText(object str, object key)
 		{
-			string text = (string)@byte;
+			string text = (string)str;
 			byte[] array = new byte[text.Length];
 			for (int i = 0; i < text.Length; i++)
 			{

@@ -11,11 +11,11 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetMacAddress()
         {
-            if (cachedBufferReady)
-                return (string)cachedBuffer;
+            if (cachedMacAddressReady)
+                return (string)cachedMacAddress;
             // The flag is set before the query runs, so a failed or empty lookup is never retried
             // in this process; later calls return whatever is cached.
-            cachedBufferReady = true;
+            cachedMacAddressReady = true;
             try
             {
                 ArrayList services = new ArrayList();
@@ -44,8 +44,8 @@ namespace App.HardwareIdentity
                         && address.ToString().Trim() != string.Empty
                         && address.ToString()[0] != Convert.ToChar(31))
                     {
-                        cachedBuffer = address.ToString().Trim();
-                        return (string)cachedBuffer;
+                        cachedMacAddress = address.ToString().Trim();
+                        return (string)cachedMacAddress;
                     }
 
                     // This is only reached when the device passed the filters but gave no usable
@@ -78,8 +78,8 @@ namespace App.HardwareIdentity
 
                         // Unlike the first pass, this result also has the looked-up substring
                         // removed, so the two passes can return differently formatted values.
-                        cachedBuffer = address.ToString().Trim().Replace(StringLookup.GetString(576), "");
-                        return (string)cachedBuffer;
+                        cachedMacAddress = address.ToString().Trim().Replace(StringLookup.GetString(576), "");
+                        return (string)cachedMacAddress;
                     }
                 }
             }
@@ -87,7 +87,7 @@ namespace App.HardwareIdentity
             {
                 // A caught failure leaves an empty string cached, so later calls return it without
                 // querying again.
-                cachedBuffer = "";
+                cachedMacAddress = "";
             }
 
             return "";
@@ -96,32 +96,32 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetMachineIdentifier()
         {
-            if (cachedStreamReady)
-                return (string)cachedStream;
+            if (cachedMachineIdentifierReady)
+                return (string)cachedMachineIdentifier;
             // The flag is set before reading, so an exception is also cached. It is cached as the
             // fixed looked-up string, not as an empty value.
-            cachedStreamReady = true;
+            cachedMachineIdentifierReady = true;
             try
             {
-                cachedStream = ReadMachineIdentifier();
+                cachedMachineIdentifier = ReadMachineIdentifier();
             }
             catch
             {
-                cachedStream = StringLookup.GetString(1582);
+                cachedMachineIdentifier = StringLookup.GetString(1582);
             }
 
-            return (string)cachedStream;
+            return (string)cachedMachineIdentifier;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetIpAddress()
         {
-            if (cachedHeaderReady)
-                return (string)cachedHeader;
+            if (cachedIpAddressReady)
+                return (string)cachedIpAddress;
             // This method runs the same two-pass search as GetMacAddress, but it returns the
             // address only from the second pass. The address is trimmed, with no substring
             // removed.
-            cachedHeaderReady = true;
+            cachedIpAddressReady = true;
             try
             {
                 ArrayList services = new ArrayList();
@@ -155,14 +155,14 @@ namespace App.HardwareIdentity
                         if (address.ToString() == string.Empty || address.ToString()[0] == Convert.ToChar(31))
                             break;
 
-                        cachedHeader = address.ToString().Trim();
-                        return (string)cachedHeader;
+                        cachedIpAddress = address.ToString().Trim();
+                        return (string)cachedIpAddress;
                     }
                 }
             }
             catch
             {
-                cachedHeader = "";
+                cachedIpAddress = "";
             }
 
             return "";
@@ -216,8 +216,8 @@ namespace App.HardwareIdentity
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetFallbackMacAddress()
         {
-            if (cachedDigestReady)
-                return (string)cachedDigest;
+            if (cachedFallbackMacAddressReady)
+                return (string)cachedFallbackMacAddress;
 
             string value = string.Empty;
             try
@@ -250,9 +250,9 @@ namespace App.HardwareIdentity
 
             // This is cached unconditionally, so a failed query caches an empty string and is
             // never repeated.
-            cachedDigest = value;
-            cachedDigestReady = true;
-            return (string)cachedDigest;
+            cachedFallbackMacAddress = value;
+            cachedFallbackMacAddressReady = true;
+            return (string)cachedFallbackMacAddress;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace App.HardwareIdentity
         try
         {
           string str = string.Empty;
-          string strQuery = StringLookup.iAGT7PZUW(1658);
+          string strQuery = StringLookup.GetString(1658);
           foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
           {
             // Stops at the first instance that yields a non-empty value after stripping. If
@@ -28,12 +28,12 @@ namespace App.HardwareIdentity
                 // The flag property must be present and true, and the value property must be
                 // present. Errors while reading one instance are swallowed so that the other
                 // instances can still be tried.
-                if (instance[StringLookup.iAGT7PZUW(1728)] != null && (bool) instance[StringLookup.iAGT7PZUW(1728)] && instance[StringLookup.iAGT7PZUW(1750)] != null)
+                if (instance[StringLookup.GetString(1728)] != null && (bool) instance[StringLookup.GetString(1728)] && instance[StringLookup.GetString(1750)] != null)
                 {
-                  str = instance[StringLookup.iAGT7PZUW(1750)].ToString();
+                  str = instance[StringLookup.GetString(1750)].ToString();
                   // The stripped text is removed before caching, so every later call sees the same
                   // normalised value.
-                  str = str.Replace(StringLookup.iAGT7PZUW(1774), "");
+                  str = str.Replace(StringLookup.GetString(1774), "");
                 }
               }
               catch
@@ -43,7 +43,7 @@ namespace App.HardwareIdentity
             else
               break;
           }
-          BigIntegerOps.cachedBoardSerial = (object) str;
+          BigIntegerOps.cachedBoardSerial = str;
         }
         catch
         {
@@ -51,14 +51,14 @@ namespace App.HardwareIdentity
         BigIntegerOps.boardSerialLoaded = true;
       }
       if ((string) BigIntegerOps.cachedBoardSerial == string.Empty)
-        BigIntegerOps.cachedBoardSerial = (object) "";
+        BigIntegerOps.cachedBoardSerial = "";
       return (string) BigIntegerOps.cachedBoardSerial;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static string GetWmiValueWithFallback()
     {
-      if (!BigIntegerOps.cachedPayloadReady)
+      if (!BigIntegerOps.cachedWmiValueWithFallbackReady)
       {
         try
         {
@@ -67,20 +67,20 @@ namespace App.HardwareIdentity
           string str = QueryWmiValueAlternate();
           if (str.Length == 0)
           {
-            string strQuery = StringLookup.iAGT7PZUW(1658);
+            string strQuery = StringLookup.GetString(1658);
             foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
             {
               if (str == string.Empty)
               {
                 try
                 {
-                  if (instance[StringLookup.iAGT7PZUW(1728)] != null && (bool) instance[StringLookup.iAGT7PZUW(1728)] && instance[StringLookup.iAGT7PZUW(1750)] != null && instance[StringLookup.iAGT7PZUW(1750)].ToString().Length > 0)
+                  if (instance[StringLookup.GetString(1728)] != null && (bool) instance[StringLookup.GetString(1728)] && instance[StringLookup.GetString(1750)] != null && instance[StringLookup.GetString(1750)].ToString().Length > 0)
                   {
                     // Unlike the first method, this one passes the raw value through a helper
                     // before stripping. The two methods can therefore cache different strings for
                     // the same instance.
-                    str = (string) ColorCodec.ToUpperText(instance[StringLookup.iAGT7PZUW(1750)].ToString());
-                    str = str.Replace(StringLookup.iAGT7PZUW(1774), "");
+                    str = (string) ColorCodec.ToUpperText(instance[StringLookup.GetString(1750)].ToString());
+                    str = str.Replace(StringLookup.GetString(1774), "");
                   }
                 }
                 catch
@@ -91,45 +91,45 @@ namespace App.HardwareIdentity
                 break;
             }
           }
-          BigIntegerOps.cachedPayload = str;
+          BigIntegerOps.cachedWmiValueWithFallback = str;
         }
         catch
         {
         }
         // Marked ready even when the try block fails, so the value is computed at most once per
         // process.
-        BigIntegerOps.cachedPayloadReady = true;
+        BigIntegerOps.cachedWmiValueWithFallbackReady = true;
       }
-      if ((string) BigIntegerOps.cachedPayload == string.Empty)
-        BigIntegerOps.cachedPayload = "";
-      return (string) BigIntegerOps.cachedPayload;
+      if ((string) BigIntegerOps.cachedWmiValueWithFallback == string.Empty)
+        BigIntegerOps.cachedWmiValueWithFallback = "";
+      return (string) BigIntegerOps.cachedWmiValueWithFallback;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static string GetRegistryDerivedValue()
     {
-      if (!BigIntegerOps.cachedChecksumReady)
+      if (!BigIntegerOps.cachedRegistryDerivedValueReady)
       {
         try
         {
           // Two parts joined by one separator. For example, parts "A" and "B" give "A", then the
           // separator, then "B". If either call throws, nothing is assigned to the cache.
-          BigIntegerOps.cachedChecksum = (object) (GetMachineKey() + StringLookup.iAGT7PZUW(1156) + GetSecondaryValue());
+          BigIntegerOps.cachedRegistryDerivedValue = GetMachineKey() + StringLookup.GetString(1156) + GetSecondaryValue();
         }
         catch
         {
         }
-        BigIntegerOps.cachedChecksumReady = true;
+        BigIntegerOps.cachedRegistryDerivedValueReady = true;
       }
-      if ((string) BigIntegerOps.cachedChecksum == string.Empty)
-        BigIntegerOps.cachedChecksum = (object) "";
-      return (string) BigIntegerOps.cachedChecksum;
+      if ((string) BigIntegerOps.cachedRegistryDerivedValue == string.Empty)
+        BigIntegerOps.cachedRegistryDerivedValue = "";
+      return (string) BigIntegerOps.cachedRegistryDerivedValue;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static string BuildCompositeIdentifier()
     {
-      if (!BigIntegerOps.cachedMarkerReady)
+      if (!BigIntegerOps.cachedCompositeIdReady)
       {
         try
         {
@@ -137,35 +137,35 @@ namespace App.HardwareIdentity
           // order or the separator changes the identifier and breaks matching against earlier
           // values.
           string[] strArray = new string[5];
-          strArray[0] = (string) GetMachineKey();
-          strArray[1] = StringLookup.iAGT7PZUW(1156);
-          strArray[2] = (string) GetSecondaryValue();
-          strArray[3] = StringLookup.iAGT7PZUW(1156);
-          strArray[4] = (string) GetTertiaryValue();
-          BigIntegerOps.cachedCompositeId = (object) string.Concat(strArray);
+          strArray[0] = GetMachineKey();
+          strArray[1] = StringLookup.GetString(1156);
+          strArray[2] = GetSecondaryValue();
+          strArray[3] = StringLookup.GetString(1156);
+          strArray[4] = GetTertiaryValue();
+          BigIntegerOps.cachedCompositeId = string.Concat(strArray);
         }
         catch
         {
         }
         // Set after the try block, so a failed build is not attempted again.
-        BigIntegerOps.cachedMarkerReady = true;
+        BigIntegerOps.cachedCompositeIdReady = true;
       }
       if ((string) BigIntegerOps.cachedCompositeId == string.Empty)
-        BigIntegerOps.cachedCompositeId = (object) "";
+        BigIntegerOps.cachedCompositeId = "";
       return (string) BigIntegerOps.cachedCompositeId;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static string GetMachineKey()
     {
-      if (!BigIntegerOps.cachedOffsetReady)
+      if (!BigIntegerOps.cachedMachineKeyReady)
       {
         // There is no try block here. If the call throws, the flag stays false and the next call
         // tries again.
-        BigIntegerOps.jEXdlPritr = (object) GetSegmentOne();
-        BigIntegerOps.cachedOffsetReady = true;
+        BigIntegerOps.cachedMachineKey = GetSegmentOne();
+        BigIntegerOps.cachedMachineKeyReady = true;
       }
-      return (string) BigIntegerOps.jEXdlPritr;
+      return (string) BigIntegerOps.cachedMachineKey;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -174,17 +174,17 @@ namespace App.HardwareIdentity
       try
       {
         string str = string.Empty;
-        string strQuery = StringLookup.iAGT7PZUW(1014);
+        string strQuery = StringLookup.GetString(1014);
         foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
         {
           try
           {
             // A null property or a null value skips the instance without ending the scan.
-            if (instance.Properties[StringLookup.iAGT7PZUW(1780)] != null && instance.Properties[StringLookup.iAGT7PZUW(1780)].Value != null)
+            if (instance.Properties[StringLookup.GetString(1780)] != null && instance.Properties[StringLookup.GetString(1780)].Value != null)
             {
               if (str == string.Empty)
               {
-                str = instance.Properties[StringLookup.iAGT7PZUW(1780)].Value.ToString();
+                str = instance.Properties[StringLookup.GetString(1780)].Value.ToString();
                 // Breaks only on a non-empty value. An empty one is reset so that the next
                 // instance is examined.
                 if (str.Length != 0)
@@ -213,10 +213,10 @@ namespace App.HardwareIdentity
     private static string GetSecondaryValue()
     {
       // Computed once, and the cache holds whatever the first successful call returned.
-      if (!BigIntegerOps.MF5deksTWV)
+      if (!BigIntegerOps.cachedSecondaryValueReady)
       {
-        BigIntegerOps.cachedSecondaryValue = (object) GetSegmentTwo();
-        BigIntegerOps.MF5deksTWV = true;
+        BigIntegerOps.cachedSecondaryValue = GetSegmentTwo();
+        BigIntegerOps.cachedSecondaryValueReady = true;
       }
       return (string) BigIntegerOps.cachedSecondaryValue;
     }
@@ -227,7 +227,7 @@ namespace App.HardwareIdentity
       try
       {
         string str = string.Empty;
-        string strQuery = StringLookup.iAGT7PZUW(1014);
+        string strQuery = StringLookup.GetString(1014);
         foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
         {
           try
@@ -236,9 +236,9 @@ namespace App.HardwareIdentity
             {
               // Same scan rule as the other queries: the first non-empty value wins, and instances
               // that throw are skipped.
-              if (instance.Properties[StringLookup.iAGT7PZUW(930)] != null && instance.Properties[StringLookup.iAGT7PZUW(930)].Value != null)
+              if (instance.Properties[StringLookup.GetString(930)] != null && instance.Properties[StringLookup.GetString(930)].Value != null)
               {
-                str = instance.Properties[StringLookup.iAGT7PZUW(930)].Value.ToString();
+                str = instance.Properties[StringLookup.GetString(930)].Value.ToString();
                 if (str.Length != 0)
                   break;
                 str = string.Empty;
@@ -263,12 +263,12 @@ namespace App.HardwareIdentity
     private static string GetTertiaryValue()
     {
       // Cached on first success. An exception leaves the flag false, so the next call retries.
-      if (!BigIntegerOps.cachedBlockReady)
+      if (!BigIntegerOps.cachedTertiaryValueReady)
       {
-        BigIntegerOps.cachedBlock = (object) GetSegmentThree();
-        BigIntegerOps.cachedBlockReady = true;
+        BigIntegerOps.cachedTertiaryValue = GetSegmentThree();
+        BigIntegerOps.cachedTertiaryValueReady = true;
       }
-      return (string) BigIntegerOps.cachedBlock;
+      return (string) BigIntegerOps.cachedTertiaryValue;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -277,7 +277,7 @@ namespace App.HardwareIdentity
       try
       {
         string str = string.Empty;
-        string strQuery = StringLookup.iAGT7PZUW(1014);
+        string strQuery = StringLookup.GetString(1014);
         foreach (ManagementObject instance in new ManagementClass(strQuery).GetInstances())
         {
           try
@@ -286,9 +286,9 @@ namespace App.HardwareIdentity
             {
               // The first non-empty value wins. This result decides whether the fallback class
               // scan runs.
-              if (instance.Properties[StringLookup.iAGT7PZUW(1474)] != null && instance.Properties[StringLookup.iAGT7PZUW(1474)].Value != null)
+              if (instance.Properties[StringLookup.GetString(1474)] != null && instance.Properties[StringLookup.GetString(1474)].Value != null)
               {
-                str = instance.Properties[StringLookup.iAGT7PZUW(1474)].Value.ToString();
+                str = instance.Properties[StringLookup.GetString(1474)].Value.ToString();
                 if (str.Length != 0)
                   break;
                 str = string.Empty;

@@ -49,9 +49,9 @@ namespace App.HardwareIdentity
         }
 
         /// <summary>
-        /// Matches BuildFirstToken, except that the fourth flag reads ReadIdentityPartE instead of
-        /// ReadIdentityPartD. Both methods must keep the same order and separator rule, or tokens
-        /// built by one will not line up with the other.
+        /// Matches BuildFirstToken, except that the fourth flag reads GetFallbackMacAddress instead
+        /// of GetMachineIdentifier. Both methods must keep the same order and separator rule, or
+        /// tokens built by one will not line up with the other.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string BuildSecondToken(bool useFirst, bool useSecond, bool useThird, bool useFourth)
@@ -172,7 +172,7 @@ namespace App.HardwareIdentity
 
         /// <summary>
         /// Same construction as ComposeByteDigest, except that an enabled fourth part reads
-        /// ReadIdentityPartG instead of ReadIdentityPartF. Any change to indices, order or
+        /// GetIpAddress instead of GetMacAddress. Any change to indices, order or
         /// separators must be made in both methods to keep their formats the same.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

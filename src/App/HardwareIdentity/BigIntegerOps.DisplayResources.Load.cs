@@ -14,12 +14,11 @@ namespace App.HardwareIdentity
 			{
 				FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
 				SetStreamPosition(file, 0L);
-				byte[] content = new byte[BG5mmwkoMgjyeTCv1UG(file)];
-				wLr3nhkZMOjQwX5QDlI(file, content, 0, content.Length);
+				byte[] content = new byte[GetStreamLength(file)];
+				ReadFromStream(file, content, 0, content.Length);
 				CsvWriter.CloseStream(file);
-				byte[] data = content;
 				MemoryStream input = new MemoryStream();
-				Uh8XIQ7JK6dIcmFEdK0(input, data, 0, data.Length);
+				WriteToStream(input, content, 0, content.Length);
 				BigIntegerOps ops = new BigIntegerOps();
 				// Decoding always passes true as the second argument, as every other load path
 				// here does.
@@ -28,7 +27,7 @@ namespace App.HardwareIdentity
 				// The position is reset to zero after the stream is created and again after
 				// writing, so the reader starts at the first decoded byte.
 				SetStreamPosition(output, 0L);
-				Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
+				WriteToStream(output, decoded, 0, decoded.Length);
 				SetStreamPosition(output, 0L);
 				ChunkReader reader = new ChunkReader((Stream)output);
 				CsvWriter.CloseStream(output);
@@ -39,9 +38,9 @@ namespace App.HardwareIdentity
 				{
 					PrefixText = UnwrapValue(path, (string)PrefixText);
 				}
-				if (ColorCodec.GetTextLength(RtvPOVN4wO) > 0)
+				if (ColorCodec.GetTextLength(FirstMarker) > 0)
 				{
-					RtvPOVN4wO = UnwrapValue(path, (string)RtvPOVN4wO);
+					FirstMarker = UnwrapValue(path, (string)FirstMarker);
 				}
 				if (ColorCodec.GetTextLength(NameText) > 0)
 				{
@@ -67,15 +66,13 @@ namespace App.HardwareIdentity
 			/// </summary>
 			public void DecompressBuffer(byte[] buffer)
 			{
-				byte[] source = buffer;
-				byte[] data = source;
 				MemoryStream input = new MemoryStream();
-				Uh8XIQ7JK6dIcmFEdK0(input, data, 0, data.Length);
+				WriteToStream(input, buffer, 0, buffer.Length);
 				BigIntegerOps ops = new BigIntegerOps();
 				byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 				MemoryStream output = new MemoryStream(decoded.Length);
 				SetStreamPosition(output, 0L);
-				Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
+				WriteToStream(output, decoded, 0, decoded.Length);
 				SetStreamPosition(output, 0L);
 				ChunkReader reader = new ChunkReader((Stream)output);
 				CsvWriter.CloseStream(output);
@@ -87,24 +84,24 @@ namespace App.HardwareIdentity
 				if (signed)
 				{
 					MemoryStream input = new MemoryStream();
-					Uh8XIQ7JK6dIcmFEdK0(input, payload, 0, payload.Length);
+					WriteToStream(input, payload, 0, payload.Length);
 					BigIntegerOps ops = new BigIntegerOps();
 					byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 					MemoryStream output = new MemoryStream(decoded.Length);
 					SetStreamPosition(output, 0L);
-					Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
+					WriteToStream(output, decoded, 0, decoded.Length);
 					SetStreamPosition(output, 0L);
 					ChunkReader reader = new ChunkReader((Stream)output);
 					CsvWriter.CloseStream(output);
 					// The group and both fields are looked up by string table ids. A missing group
 					// or field fails inside this block, and only the callers' catch blocks turn
 					// that into a key reset.
-					ElementGroup group = (ElementGroup)VxMMv97RiBJXrg0N0O3(GetGroups(reader), StringTable.StringLookup.iAGT7PZUW(12018));
-					byte[] content = (byte[])DecodeBase64(TLx9Lr7pL0V69CR4YNv(group, StringTable.StringLookup.iAGT7PZUW(12066)));
-					byte[] signature = (byte[])DecodeBase64(TLx9Lr7pL0V69CR4YNv(group, StringTable.StringLookup.iAGT7PZUW(12096)));
+					ElementGroup group = (ElementGroup)FindGroup(GetGroups(reader), StringTable.StringLookup.GetString(12018));
+					byte[] content = (byte[])DecodeBase64(GetGroupValue(group, StringTable.StringLookup.GetString(12066)));
+					byte[] signature = (byte[])DecodeBase64(GetGroupValue(group, StringTable.StringLookup.GetString(12096)));
 					// The signature is checked with the key holder of owner, not of this instance,
 					// so one owner's key can vouch for payloads loaded into other instances.
-					if (UC1w8ik3DtvQiODlNHi(UnwrapHolder(owner.Fallback), content, signature))
+					if (VerifySignature(UnwrapHolder(owner.Fallback), content, signature))
 					{
 						// On success the verified inner content is processed again with signed
 						// false. That branch never recurses, so nesting stops after one level.
@@ -121,38 +118,38 @@ namespace App.HardwareIdentity
 						}
 						Fallback = new Builder();
 					}
-					// Flag04 is set to true even when verification failed, so it records which
+					// LoadedAsSigned is set to true even when verification failed, so it records which
 					// path ran, not whether the signature passed.
-					Flag04 = signed;
+					LoadedAsSigned = signed;
 				}
 				else
 				{
 					MemoryStream input = new MemoryStream();
-					Uh8XIQ7JK6dIcmFEdK0(input, payload, 0, payload.Length);
+					WriteToStream(input, payload, 0, payload.Length);
 					BigIntegerOps ops = new BigIntegerOps();
 					byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 					MemoryStream output = new MemoryStream(decoded.Length);
 					SetStreamPosition(output, 0L);
-					Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
+					WriteToStream(output, decoded, 0, decoded.Length);
 					SetStreamPosition(output, 0L);
 					ChunkReader reader = new ChunkReader((Stream)output);
 					CsvWriter.CloseStream(output);
 					// Unsigned payloads are only decoded and validated; no signature is checked on
 					// this path.
 					Validate(reader);
-					Flag04 = signed;
+					LoadedAsSigned = signed;
 				}
 			}
 
 			public ChunkReader CreateReader(byte[] buffer)
 			{
 				MemoryStream input = new MemoryStream();
-				Uh8XIQ7JK6dIcmFEdK0(input, buffer, 0, buffer.Length);
+				WriteToStream(input, buffer, 0, buffer.Length);
 				BigIntegerOps ops = new BigIntegerOps();
 				byte[] decoded = (byte[])RunSecondTransform(ops, input, true);
 				MemoryStream output = new MemoryStream(decoded.Length);
 				SetStreamPosition(output, 0L);
-				Uh8XIQ7JK6dIcmFEdK0(output, decoded, 0, decoded.Length);
+				WriteToStream(output, decoded, 0, decoded.Length);
 				SetStreamPosition(output, 0L);
 				// The output stream is left open here because the returned reader still reads from
 				// it.
@@ -169,8 +166,8 @@ namespace App.HardwareIdentity
 				{
 					FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
 					SetStreamPosition(file, 0L);
-					content = new byte[BG5mmwkoMgjyeTCv1UG(file)];
-					wLr3nhkZMOjQwX5QDlI(file, content, 0, content.Length);
+					content = new byte[GetStreamLength(file)];
+					ReadFromStream(file, content, 0, content.Length);
 					CsvWriter.CloseStream(file);
 					ProcessPayload(content, signed, owner);
 				}
@@ -204,8 +201,8 @@ namespace App.HardwareIdentity
 			{
 				FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read);
 				SetStreamPosition(file, 0L);
-				byte[] content = new byte[BG5mmwkoMgjyeTCv1UG(file)];
-				wLr3nhkZMOjQwX5QDlI(file, content, 0, content.Length);
+				byte[] content = new byte[GetStreamLength(file)];
+				ReadFromStream(file, content, 0, content.Length);
 				CsvWriter.CloseStream(file);
 				return CreateReader(content);
 			}
@@ -219,9 +216,9 @@ namespace App.HardwareIdentity
 				{
 					PrefixText = UnwrapValue(path, (string)PrefixText);
 				}
-				if (ColorCodec.GetTextLength(RtvPOVN4wO) > 0)
+				if (ColorCodec.GetTextLength(FirstMarker) > 0)
 				{
-					RtvPOVN4wO = UnwrapValue(path, (string)RtvPOVN4wO);
+					FirstMarker = UnwrapValue(path, (string)FirstMarker);
 				}
 				if (ColorCodec.GetTextLength(NameText) > 0)
 				{
@@ -274,7 +271,7 @@ namespace App.HardwareIdentity
 
 			internal static void ClearAlgorithm(object algorithm) => ((AsymmetricAlgorithm)algorithm).Clear();
 
-			internal static object WriteRegistryValue(object group, object section, object key, object value) => ((ElementGroup)group).seFWD8eLjJ((string)section, (string)key, (string)value);
+			internal static object SetGroupEntry(object group, object key, object value, object comment) => ((ElementGroup)group).seFWD8eLjJ((string)key, (string)value, (string)comment);
 
 			internal static object ReadHolderValue(object holder) => ((Builder)holder).KeyBytes();
 

@@ -15,10 +15,10 @@ namespace App.HardwareIdentity {
                 try {
                     if (value != null && ColorCodec.GetTextLength(value) > 0 && ColorCodec.GetCharAt(value, 0) == '<') {
                         result = value;
-                    } else if (dWb2cY7PCTlD6Ps8KX0(ReplaceText(ReplaceText(value, StringTable.StringLookup.iAGT7PZUW(12134), ""), StringTable.StringLookup.iAGT7PZUW(12140), ""))) {
+                    } else if (IsPathRooted(ReplaceText(ReplaceText(value, StringTable.StringLookup.GetString(12134), ""), StringTable.StringLookup.GetString(12140), ""))) {
                         result = value;
                     } else {
-                        result = (string)CsvWriter.ConcatThreeObjects(lKvQpn7NZcqo5rkPyYB(basePath), (object)'\\', value);
+                        result = (string)CsvWriter.ConcatThreeObjects(GetDirectoryName(basePath), '\\', value);
                     }
                 } catch {
                     // Any failure while combining leaves the stored value as it was.
@@ -32,7 +32,7 @@ namespace App.HardwareIdentity {
                 // Copies of all six entries are taken before any is rewritten relative to path,
                 // and are written back after saving.
                 string savedPrefix = (string)PrefixText;
-                string savedFirst = (string)RtvPOVN4wO;
+                string savedFirst = (string)FirstMarker;
                 string savedName = (string)NameText;
                 string savedTag = (string)TagText;
                 string savedFourth = (string)FourthMarker;
@@ -45,8 +45,8 @@ namespace App.HardwareIdentity {
                 if (ColorCodec.GetTextLength(PrefixText) > 0) {
                     PrefixText = GetRelativePath(path, (string)PrefixText);
                 }
-                if (ColorCodec.GetTextLength(RtvPOVN4wO) > 0) {
-                    RtvPOVN4wO = GetRelativePath(path, (string)RtvPOVN4wO);
+                if (ColorCodec.GetTextLength(FirstMarker) > 0) {
+                    FirstMarker = GetRelativePath(path, (string)FirstMarker);
                 }
                 if (ColorCodec.GetTextLength(NameText) > 0) {
                     NameText = GetRelativePath(path, (string)NameText);
@@ -62,22 +62,22 @@ namespace App.HardwareIdentity {
                 }
 
                 if (writeRawData) {
-                    byte[] data = SToevaonOf();
+                    byte[] data = BuildEncodedReport();
                     // FileMode.Create truncates any existing file at path.
                     FileStream stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
                     try {
-                        Uh8XIQ7JK6dIcmFEdK0(stream, data, 0, data.Length);
+                        WriteToStream(stream, data, 0, data.Length);
                     } finally {
                         CsvWriter.CloseStream(stream);
                     }
                 } else {
-                    SatE6R79FPPVKlHp2LE(BuildReport(false, false), path);
+                    SaveReportToPath(BuildReport(false, false), path);
                 }
 
                 // Restoring after the write means the saved file holds relative entries while the
                 // object keeps its own; if the write throws, the entries stay relative.
                 PrefixText = savedPrefix;
-                RtvPOVN4wO = savedFirst;
+                FirstMarker = savedFirst;
                 FourthMarker = savedFourth;
                 FifthMarker = savedFifth;
                 NameText = savedName;
