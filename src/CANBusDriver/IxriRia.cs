@@ -18,7 +18,7 @@ namespace CANBusDriver
 
         /// <summary>
         /// The device counts as open whenever the handle from QUABENO_OpenDevice is nonzero;
-        /// DisConnect does not clear the handle, so this stays true after a close.
+        /// DisConnect and a failed Connect clear the handle.
         /// </summary>
         bool m_bOpen { get { return device_handle_ != 0; } }
 
@@ -36,13 +36,13 @@ namespace CANBusDriver
         {
             QUABENO_CHANNEL_INIT_CONFIG config = new QUABENO_CHANNEL_INIT_CONFIG();
 
-            uint dtype = (uint)QuabeNoDeviceType;
+            QUABENO_Device_Type dtype = QuabeNoDeviceType;
             // Device types 17 and 12 are treated as network devices here and in Connect; both
             // lists must stay in step or Connect and the init config will disagree.
-            m_bNetDevice = dtype == 17 || dtype == 12;
+            m_bNetDevice = dtype == QUABENO_Device_Type.QUABENO_USBCANFD_800U || dtype == QUABENO_Device_Type.QUABENO_USBCAN_8E_U;
 
-            bool fd_type_low = (dtype == 38) || (dtype == 39) || (dtype == 40);
-            bool fd_type_high = (dtype == 42) || (dtype == 41) || (dtype == 43);
+            bool fd_type_low = (dtype == QUABENO_Device_Type.QUABENO_USBCAN_E_U) || (dtype == QUABENO_Device_Type.QUABENO_USBCAN_2E_U) || (dtype == QUABENO_Device_Type.QUABENO_USBCAN_4E_U);
+            bool fd_type_high = (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_100U) || (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_200U) || (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_MINI);
             // IsFD is set here as a side effect; Connect sets it from the same types before it
             // reads it, so both lists must stay in step.
             IsFD = fd_type_high | fd_type_low;
@@ -163,7 +163,7 @@ namespace CANBusDriver
             return config;
         }
 
-        private bool setResistanceEnable(bool Checked = true)
+        private bool setResistanceEnable(bool enable = true)
         {
             Int32 iRet;
             string strPath;
@@ -173,7 +173,7 @@ namespace CANBusDriver
             // the key spelling must match what the device library expects. SetValue returns 1 on
             // success.
             strPath = ChannelId + "/initenal_resistance";
-            if (Checked == true)
+            if (enable)
             {
                 strValue = "1";
             }
@@ -198,16 +198,16 @@ namespace CANBusDriver
         /// </summary>
         private bool IsEFF(uint id)
         {
-            return Convert.ToBoolean(id & 0x80000000);
+            return Convert.ToBoolean(id & QUABENOGlobal.CAN_EFF_FLAG);
         }
         private bool IsRTR(uint id)
         {
-            return Convert.ToBoolean(id & 0x40000000);
+            return Convert.ToBoolean(id & QUABENOGlobal.CAN_RTR_FLAG);
         }
      
         private uint GetId(uint id)
         {
-            return (id & 0x1FFFFFFF);
+            return (id & QUABENOGlobal.CAN_ID_FLAG);
         }
 
         private bool setCANFDStandard(int canfd_standard)
@@ -235,14 +235,12 @@ namespace CANBusDriver
         /// </summary>
         private bool setBaudrate()
         {
-            UInt32 baud = 500000; ;
+            UInt32 baud = 500000;
             Int32 iRet;
             string strPath;
             string strValue;
 
-            CANBaudrate bd = BaudRate;
-
-            switch (bd)
+            switch (BaudRate)
             {
                 case CANBaudrate.CANBaudrate_5K:
                     {
@@ -344,11 +342,11 @@ namespace CANBusDriver
                     canmsg.Time = rcan_data.timestamp;
 
                     canmsg.MSGTYPE = IsEFF(id) ? CANMessageType.EXTENDED :
-                        (CANMessageType)CANMessageType.MESSAGE_TYPE_STANDARD;
+                        CANMessageType.MESSAGE_TYPE_STANDARD;
 
                     if (IsRTR(id))
                     {
-                        canmsg.MSGTYPE |= ProcessDevice.CANBusDriver.CANMessageType.REMOTE_FRAME;
+                        canmsg.MSGTYPE |= CANMessageType.REMOTE_FRAME;
                     }
 
                     fireCANReceived(canmsg);
@@ -384,14 +382,14 @@ namespace CANBusDriver
                     canmsg.Time = rcan_data.timestamp;
 
                     canmsg.MSGTYPE = IsEFF(id) ? CANMessageType.EXTENDED :
-                        (CANMessageType)CANMessageType.MESSAGE_TYPE_STANDARD;
+                        CANMessageType.MESSAGE_TYPE_STANDARD;
 
                     if (IsRTR(id))
                     {
-                        canmsg.MSGTYPE |= ProcessDevice.CANBusDriver.CANMessageType.REMOTE_FRAME;
+                        canmsg.MSGTYPE |= CANMessageType.REMOTE_FRAME;
                     }
 
-                    canmsg.MSGTYPE |= ProcessDevice.CANBusDriver.CANMessageType.FDF;
+                    canmsg.MSGTYPE |= CANMessageType.FDF;
 
                     fireCANReceived(canmsg);
                 }
@@ -500,8 +498,7 @@ namespace CANBusDriver
         /// </summary>
         private void setNetCANConfig()
         {
-            uint nDevType = (uint)QuabeNoDeviceType;
-            bool is_tcp = (nDevType == 17);
+            bool is_tcp = (QuabeNoDeviceType == QUABENO_Device_Type.QUABENO_USBCANFD_800U);
 
             if (!is_tcp)
             {
@@ -533,13 +530,10 @@ namespace CANBusDriver
             uint _rtr = (uint)(Convert.ToBoolean(rtr) ? 1 : 0);
             uint _err = (uint)(Convert.ToBoolean(err) ? 1 : 0);
 
-            uint _canid = (
-                        (uint)(id |
-                       (_eff << 31) |
-                       (_rtr << 30) |
-                       (_err << 29)
-                        ));
-            return _canid;
+            return id |
+                   (_eff << 31) |
+                   (_rtr << 30) |
+                   (_err << 29);
         }
         public override CANStatus Connect(bool B_TRACE = false)
         {
@@ -552,21 +546,21 @@ namespace CANBusDriver
                 return CANStatus.ERROR_RESOURCE;
             }
 
-            uint dtype = (uint)QuabeNoDeviceType;
+            QUABENO_Device_Type dtype = QuabeNoDeviceType;
 
-            bool bFdDevice = (dtype == 42) || (dtype == 41) || (dtype == 43);
+            bool bFdDevice = (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_100U) || (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_200U) || (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_MINI);
 
             // IsFD is set from the same device types as in GetInitConfig, before the baud rate
             // decision below reads it.
-            IsFD = bFdDevice || (dtype == 38) || (dtype == 39) || (dtype == 40);
+            IsFD = bFdDevice || (dtype == QUABENO_Device_Type.QUABENO_USBCAN_E_U) || (dtype == QUABENO_Device_Type.QUABENO_USBCAN_2E_U) || (dtype == QUABENO_Device_Type.QUABENO_USBCAN_4E_U);
 
             // Cloud devices have no property interface, so termination, standard, rate and network
             // settings are skipped for them.
             if (!m_bCloud)
             {
-                IntPtr dev_handle = ZLGCAN.Method.GetIProperty(device_handle_);
+                IntPtr pProperty = ZLGCAN.Method.GetIProperty(device_handle_);
 
-                if (dev_handle == IntPtr.Zero)
+                if (pProperty == IntPtr.Zero)
                 {
                     SmartFrameWork.Console.WriteLine("Get IProperty Fail!");
                     ZLGCAN.Method.QUABENO_CloseDevice(device_handle_);
@@ -576,9 +570,9 @@ namespace CANBusDriver
 
                 // property_ is copied out of unmanaged memory as a struct; all set* helpers call
                 // through this copy.
-                property_ = (ZLGCAN.IProperty)Marshal.PtrToStructure(dev_handle, typeof(ZLGCAN.IProperty));
+                property_ = (ZLGCAN.IProperty)Marshal.PtrToStructure(pProperty, typeof(ZLGCAN.IProperty));
 
-                m_bNetDevice = (dtype == 17) || (dtype == 12);
+                m_bNetDevice = (dtype == QUABENO_Device_Type.QUABENO_USBCANFD_800U) || (dtype == QUABENO_Device_Type.QUABENO_USBCAN_8E_U);
 
                 if (m_bNetDevice)
                 {
@@ -602,9 +596,7 @@ namespace CANBusDriver
                 }
             }
 
-            QUABENO_CHANNEL_INIT_CONFIG config = new QUABENO_CHANNEL_INIT_CONFIG();
-
-            config = GetInitConfig();
+            QUABENO_CHANNEL_INIT_CONFIG config = GetInitConfig();
             IntPtr pConfig = Marshal.AllocHGlobal(Marshal.SizeOf<QUABENO_CHANNEL_INIT_CONFIG>(config));
             Marshal.StructureToPtr(config, pConfig, true);
 
@@ -668,9 +660,7 @@ namespace CANBusDriver
         public override CANStatus DisConnect()
         {
             // The cloud link is checked and dropped even when no device was open.
-            bool bOpenFlag = m_bOpen;
-            bool bCloudConFlag;
-            if (bOpenFlag)
+            if (m_bOpen)
             {
                 ZLGCAN.Method.QUABENO_CloseDevice(device_handle_);
                 device_handle_ = 0;
@@ -679,8 +669,7 @@ namespace CANBusDriver
             // The receive thread stops with the channel; the next Connect starts it again.
             recv_data_thread_?.setStart(false);
 
-            bCloudConFlag = ZLGCAN.Method.ZCLOUD_IsConnected();
-            if (bCloudConFlag)
+            if (ZLGCAN.Method.ZCLOUD_IsConnected())
             {
                 ZLGCAN.Method.ZCLOUD_DisconnectServer();
             }
@@ -733,11 +722,11 @@ namespace CANBusDriver
                     // always sent as 0.
                     can_data.frame.can_id = MakeCanId(msg.Id, bEff, (msg.MSGTYPE & CANMessageType.REMOTE_FRAME) != 0 ? 1 : 0, 0);
 
-                    can_data.frame.data = new Byte[8];
+                    can_data.frame.data = new Byte[QUABENOGlobal.CAN_MAX_DLEN];
 
                     // The DLC comes from the data length cast to a byte, so more than 8 bytes
                     // gives a DLC above 8 while only 8 are copied.
-                    can_data.frame.can_dlc = (byte)SplitData(msg.Data, ref can_data.frame.data, 8);
+                    can_data.frame.can_dlc = (byte)SplitData(msg.Data, ref can_data.frame.data, QUABENOGlobal.CAN_MAX_DLEN);
 
                     can_data.transmit_type = 0;
 
@@ -750,11 +739,11 @@ namespace CANBusDriver
 
                     canfd_data.frame.can_id = MakeCanId(msg.Id, bEff, 0, 0);
 
-                    canfd_data.frame.data = new Byte[64];
+                    canfd_data.frame.data = new Byte[QUABENOGlobal.CANFD_MAX_DLEN];
 
                     // This length is overwritten on the next line; the frame length comes from
                     // msg.Length, not from the data copied.
-                    canfd_data.frame.len = (byte)SplitData(msg.Data, ref canfd_data.frame.data, 64);
+                    canfd_data.frame.len = (byte)SplitData(msg.Data, ref canfd_data.frame.data, QUABENOGlobal.CANFD_MAX_DLEN);
 
                     canfd_data.frame.len = msg.Length;
 

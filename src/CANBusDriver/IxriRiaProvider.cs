@@ -37,7 +37,7 @@ namespace CANBusDriver
         /// </summary>
         public CANDriver GetCANDriver(int channel)
         {
-            IxriRia temp;
+            IxriRia driver;
 
             if (drivers.ContainsKey(channel))
             {
@@ -45,10 +45,10 @@ namespace CANBusDriver
             }
             else
             {
-                temp = new IxriRia();
-                temp.ChannelId = (ushort)channel;
-                drivers.Add(channel, temp);
-                return temp;
+                driver = new IxriRia();
+                driver.ChannelId = (ushort)channel;
+                drivers.Add(channel, driver);
+                return driver;
             }
         }
 

@@ -195,12 +195,12 @@ namespace ProgressBarApp
 			MessageBoxForm.AddControl(MessageBoxForm.GetControls(this.panel1), this.label2);
 			MessageBoxForm.AddControl(MessageBoxForm.GetControls(this.panel1), this.label1);
 			MessageBoxForm.AddControl(MessageBoxForm.GetControls(this.panel1), this.button1);
-			MessageBoxForm.SetShowBorder(this.panel1, false);
-			MessageBoxForm.SetUseGradient(this.panel1, true);
+			MessageBoxForm.SetIsDiagonal(this.panel1, false);
+			MessageBoxForm.SetForwardDiagonal(this.panel1, true);
 			MessageBoxForm.SetDock(this.panel1, global::System.Windows.Forms.DockStyle.Fill);
 			MessageBoxForm.SetGradientEnd(this.panel1, MessageBoxForm.ColorFromRgb(157, 211, 252));
 			MessageBoxForm.SetIsHorizontal(this.panel1, true);
-			MessageBoxForm.SetReverseGradient(this.panel1, true);
+			MessageBoxForm.SetBeginToEnd(this.panel1, true);
 			MessageBoxForm.SetLocation(this.panel1, new global::System.Drawing.Point(0, 0));
 			MessageBoxForm.SetControlName(this.panel1, StringTable.StringLookup.GetString(13906));
 			MessageBoxForm.SetUseBellShape(this.panel1, false);
@@ -316,15 +316,15 @@ namespace ProgressBarApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetShowBorder(object e, bool o)
+		internal static void SetIsDiagonal(object e, bool o)
 		{
-			((GradientPanel)e).SetShowBorder(o);
+			((GradientPanel)e).SetIsDiagonal(o);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetUseGradient(object e, bool o)
+		internal static void SetForwardDiagonal(object e, bool o)
 		{
-			((GradientPanel)e).SetUseGradient(o);
+			((GradientPanel)e).SetForwardDiagonal(o);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -347,9 +347,9 @@ namespace ProgressBarApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetReverseGradient(object e, bool o)
+		internal static void SetBeginToEnd(object e, bool o)
 		{
-			((GradientPanel)e).SetReverseGradient(o);
+			((GradientPanel)e).SetBeginToEnd(o);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -498,9 +498,9 @@ namespace ProgressBarApp
 			private Color gradientBegin;
 			private Color gradientEnd;
 			private bool isHorizontal;
-			private bool reverseGradient;
-			private bool showBorder;
-			private bool useGradient;
+			private bool beginToEnd;
+			private bool isDiagonal;
+			private bool forwardDiagonal;
 			private bool useBellShape;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -545,37 +545,37 @@ namespace ProgressBarApp
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			[SpecialName]
-			public bool GetShowBorder() => showBorder;
+			public bool GetIsDiagonal() => isDiagonal;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			[SpecialName]
-			public void SetShowBorder(bool e)
+			public void SetIsDiagonal(bool e)
 			{
-				showBorder = e;
+				isDiagonal = e;
 				InvalidateControl(this);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			[SpecialName]
-			public bool GetUseGradient() => useGradient;
+			public bool GetForwardDiagonal() => forwardDiagonal;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			[SpecialName]
-			public void SetUseGradient(bool e)
+			public void SetForwardDiagonal(bool e)
 			{
-				useGradient = e;
+				forwardDiagonal = e;
 				InvalidateControl(this);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			[SpecialName]
-			public bool GetReverseGradient() => reverseGradient;
+			public bool GetBeginToEnd() => beginToEnd;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			[SpecialName]
-			public void SetReverseGradient(bool e)
+			public void SetBeginToEnd(bool e)
 			{
-				reverseGradient = e;
+				beginToEnd = e;
 				InvalidateControl(this);
 			}
 
@@ -608,10 +608,10 @@ namespace ProgressBarApp
 				gradientBegin = GetActiveCaptionColor();
 				gradientEnd = GetDefaultControlColor();
 				isHorizontal = true;
-				reverseGradient = true;
-				showBorder = false;
+				beginToEnd = true;
+				isDiagonal = false;
 				useBellShape = false;
-				useGradient = true;
+				forwardDiagonal = true;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -628,19 +628,18 @@ namespace ProgressBarApp
 				{
 					linearGradientMode = LinearGradientMode.Vertical;
 				}
-				// reverseGradient true paints gradientBegin to gradientEnd as stored. False swaps
+				// beginToEnd true paints gradientBegin to gradientEnd as stored. False swaps
 				// them, so the begin colour lands at the far edge.
-				if (!this.reverseGradient)
+				if (!this.beginToEnd)
 				{
 					beginColor = this.gradientEnd;
 					endColor = this.gradientBegin;
 				}
-				// With showBorder set, no border is drawn. The direction turns diagonal and
-				// overrides isHorizontal, and useGradient only chooses forward or backward
-				// diagonal. A gradient is filled either way.
-				if (this.showBorder)
+				// With isDiagonal set, the direction turns diagonal and overrides isHorizontal,
+				// and forwardDiagonal chooses forward or backward diagonal.
+				if (this.isDiagonal)
 				{
-					if (this.useGradient)
+					if (this.forwardDiagonal)
 					{
 						linearGradientMode = LinearGradientMode.ForwardDiagonal;
 					}
