@@ -63,7 +63,7 @@ namespace App.HardwareIdentity
         private sealed partial class BigIntegerHelpers
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public static BigNumber MultiplyAddInto(object number, uint factor)
+            public static BigNumber MultiplyByWord(object number, uint factor)
             {
                 BigNumber source = (BigNumber)number;
                 // The result is one word longer than the source to hold the final carry; Normalize
@@ -177,7 +177,7 @@ namespace App.HardwareIdentity
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public static BigNumber ModExp(object value, object modulus)
+            public static BigNumber ModularInverse(object value, object modulus)
             {
                 BigNumber mod = (BigNumber)modulus;
                 // A one-word modulus takes the 32-bit path, which returns 0 when there is no

@@ -25,15 +25,15 @@ namespace App.HardwareIdentity {
             /// </summary>
             public DelimitedReader(string path) {
                 lineNumber = 1;
-                fieldIndex = 1;
-                rowState = ElementKind.Start;
-                fieldBuilder = new StringBuilder();
-                rowBuilder = new StringBuilder();
-                lineBuilder = new StringBuilder();
+                linePosition = 1;
+                kind = ElementKind.Start;
+                nameBuilder = new StringBuilder();
+                valueBuilder = new StringBuilder();
+                commentBuilder = new StringBuilder();
                 state = ReaderState.Ready;
                 isFieldComplete = true;
                 delimiters = new char[] { ';' };
-                i1aW7WAjle = new char[] { '=' };
+                keyValueSeparators = new char[] { '=' };
                 source = new StreamReader(path);
             }
 
@@ -42,15 +42,15 @@ namespace App.HardwareIdentity {
             /// </summary>
             public DelimitedReader(TextReader reader) {
                 lineNumber = 1;
-                fieldIndex = 1;
-                rowState = ElementKind.Start;
-                fieldBuilder = new StringBuilder();
-                rowBuilder = new StringBuilder();
-                lineBuilder = new StringBuilder();
+                linePosition = 1;
+                kind = ElementKind.Start;
+                nameBuilder = new StringBuilder();
+                valueBuilder = new StringBuilder();
+                commentBuilder = new StringBuilder();
                 state = ReaderState.Ready;
                 isFieldComplete = true;
                 delimiters = new char[] { ';' };
-                i1aW7WAjle = new char[] { '=' };
+                keyValueSeparators = new char[] { '=' };
                 source = reader;
             }
 
@@ -70,7 +70,7 @@ namespace App.HardwareIdentity {
                 do {
                     value = ReadValue();
                     // Stops after the element that ended a row, returning that call's result.
-                    if (rowState == ElementKind.RowEnd) {
+                    if (kind == ElementKind.RowEnd) {
                         break;
                     }
                 } while (value);
@@ -86,10 +86,10 @@ namespace App.HardwareIdentity {
                 do {
                     result = ReadValue();
                     // Reaching a row end before any value means no value was found in this row.
-                    if (rowState == ElementKind.RowEnd) {
+                    if (kind == ElementKind.RowEnd) {
                         return false;
                     }
-                    if (rowState == ElementKind.Value) {
+                    if (kind == ElementKind.Value) {
                         break;
                     }
                 } while (result);
@@ -100,7 +100,7 @@ namespace App.HardwareIdentity {
             /// <summary>
             /// Clears the buffers and closes the enclosed reader.
             /// </summary>
-            public void Close2() {
+            public void Close() {
                 // Buffers are cleared and the state set to Closed before the reader is closed, so
                 // both happen even when there is no reader.
                 FlushBuilders();
@@ -124,28 +124,28 @@ namespace App.HardwareIdentity {
             /// <summary>
             /// Gets a copy of the characters that separate a key from its value.
             /// </summary>
-            public char[] GetBuffer() {
+            public char[] GetKeyValueSeparators() {
                 // Returns a copy, so changes to the result do not affect the reader.
-                char[] value = new char[((Array)i1aW7WAjle).Length];
-                Array.Copy((Array)i1aW7WAjle, 0, value, 0, ((Array)i1aW7WAjle).Length);
+                char[] value = new char[((Array)keyValueSeparators).Length];
+                Array.Copy((Array)keyValueSeparators, 0, value, 0, ((Array)keyValueSeparators).Length);
                 return value;
             }
 
             /// <summary>
             /// Sets the characters that separate a key from its value. At least one character is required.
             /// </summary>
-            public void SetBuffer(char[] value) {
+            public void SetKeyValueSeparators(char[] value) {
                 // An empty array is rejected because the first element is used in error messages;
                 // a null array throws NullReferenceException here.
                 if (value.Length < 1) {
                     throw new ArgumentException(StringTable.StringLookup.GetString(3066));
                 }
 
-                i1aW7WAjle = value;
+                keyValueSeparators = value;
             }
 
             protected virtual void Dispose(bool disposing) {
-                // Guards against closing the reader twice; Close2 does not set this flag.
+                // Guards against closing the reader twice; Close does not set this flag.
                 if (disposed) {
                     return;
                 }
@@ -162,11 +162,11 @@ namespace App.HardwareIdentity {
             /// Empties the field, row and line buffers.
             /// </summary>
             private void FlushBuilders() {
-                ((StringBuilder)fieldBuilder).Clear();
-                ((StringBuilder)rowBuilder).Clear();
-                ((StringBuilder)lineBuilder).Clear();
-                rowState = ElementKind.Start;
-                rowEnded = false;
+                ((StringBuilder)nameBuilder).Clear();
+                ((StringBuilder)valueBuilder).Clear();
+                ((StringBuilder)commentBuilder).Clear();
+                kind = ElementKind.Start;
+                hasComment = false;
             }
 
             /// <summary>
@@ -177,16 +177,16 @@ namespace App.HardwareIdentity {
                 bool result = true;
                 // Peeks at the next character without consuming it, so the branches below can
                 // choose how to consume it; the builders are cleared only after the peek.
-                int next = RTg9hfCRPF();
+                int next = PeekNext();
                 FlushBuilders();
 
                 // A character accepted by this test starts a whole-line entry: it is consumed and
                 // the rest of the line up to the line break becomes one trimmed value in the line
                 // buffer.
-                if (vIY9SfPdec(next)) {
-                    rowState = ElementKind.Start;
-                    aDg9rIEFic();
-                    ReadLineBody();
+                if (IsCommentStart(next)) {
+                    kind = ElementKind.Start;
+                    ReadNext();
+                    ReadComment();
                     return result;
                 }
 
@@ -204,23 +204,23 @@ namespace App.HardwareIdentity {
                         // Blank characters are consumed and the next value is read recursively, so
                         // a long run of blanks nests one call per character. The recursive result
                         // is returned, so end of input reached after blanks returns false.
-                        Juf9cTxaql();
+                        SkipBlank();
                         result = TryReadValue();
                         break;
 
                     case '\n':
-                        // A line break is consumed on its own and produces no value; rowState
+                        // A line break is consumed on its own and produces no value; kind
                         // stays Start after the flush.
-                        aDg9rIEFic();
+                        ReadNext();
                         break;
 
                     case '[':
-                        V359o1ggVl();
+                        ReadSection();
                         break;
 
                     default:
                         // Any other character begins a key, which is read up to the separator.
-                        ReadQuotedField();
+                        ReadKeyValue();
                         break;
                 }
 
@@ -230,29 +230,29 @@ namespace App.HardwareIdentity {
             /// <summary>
             /// Reads the rest of the line into the line buffer.
             /// </summary>
-            private void ReadLineBody() {
-                Juf9cTxaql();
+            private void ReadComment() {
+                SkipBlank();
                 // Set before reading so the line is treated as ended even though the terminating
                 // character is consumed inside the loop.
-                rowEnded = true;
+                hasComment = true;
 
                 int next;
                 do {
-                    // The terminating line break is appended too, and EmitField trims it off; the
+                    // The terminating line break is appended too, and TrimBuilder trims it off; the
                     // end of the input is not appended.
-                    next = aDg9rIEFic();
+                    next = ReadNext();
                     if (next != -1) {
-                        ((StringBuilder)lineBuilder).Append((char)next);
+                        ((StringBuilder)commentBuilder).Append((char)next);
                     }
-                } while (!IvW9X2oxRR(next));
+                } while (!IsLineEnd(next));
 
-                EmitField((StringBuilder)lineBuilder);
+                TrimBuilder((StringBuilder)commentBuilder);
             }
 
             /// <summary>
             /// Replaces the content of the given <see cref="StringBuilder"/> with its trimmed text.
             /// </summary>
-            private void EmitField(StringBuilder builder) {
+            private void TrimBuilder(StringBuilder builder) {
                 string text = builder.ToString();
                 // Removing and re-appending keeps the same builder instance, so any reference to
                 // it sees the trimmed text.
@@ -263,34 +263,34 @@ namespace App.HardwareIdentity {
             /// <summary>
             /// Reads a key up to the separator; a line break before the separator is an error.
             /// </summary>
-            private void ReadQuotedField() {
+            private void ReadKeyValue() {
                 // Marked as a value first, so ReadRow stops on this element even before the key
                 // has been read.
-                rowState = ElementKind.Value;
+                kind = ElementKind.Value;
 
                 while (true) {
-                    int next = RTg9hfCRPF();
+                    int next = PeekNext();
 
                     // The separator is consumed and ends the key; it is not appended to the field.
-                    if (Cn09p7KVYU(next)) {
-                        aDg9rIEFic();
+                    if (IsKeyValueSeparator(next)) {
+                        ReadNext();
                         break;
                     }
 
                     // The message shows only the first separator character, even when several are
                     // configured.
-                    if (IvW9X2oxRR(next)) {
-                        throw new UnexpectedCharacterException(this, string.Format(StringTable.StringLookup.GetString(3138), ((char[])i1aW7WAjle)[0]));
+                    if (IsLineEnd(next)) {
+                        throw new UnexpectedCharacterException(this, string.Format(StringTable.StringLookup.GetString(3138), ((char[])keyValueSeparators)[0]));
                     }
 
-                    ((StringBuilder)fieldBuilder).Append((char)aDg9rIEFic());
+                    ((StringBuilder)nameBuilder).Append((char)ReadNext());
                 }
 
-                cFe9gKIMSI();
-                aZC9ABgtEj();
+                SkipBlanks();
+                ReadValueText();
                 // Trims the key only after the characters that follow the separator have been
                 // handled.
-                EmitField((StringBuilder)fieldBuilder);
+                TrimBuilder((StringBuilder)nameBuilder);
             }
         }
     }

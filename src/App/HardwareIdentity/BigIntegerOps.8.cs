@@ -34,7 +34,7 @@ namespace App.HardwareIdentity
 				// A null comment writes only the line ending, without the comment prefix.
 				if (text != null)
 				{
-					WriteLine((string)ConcatThreeObjects(separator, StringTable.StringLookup.GetString(576), text));
+					WriteLine((string)ConcatThreeObjects(commentChar, StringTable.StringLookup.GetString(576), text));
 					return;
 				}
 				WriteLine("");
@@ -78,7 +78,7 @@ namespace App.HardwareIdentity
 				// Without quoting, only the strip runs. With quoting, the field is wrapped in
 				// double quotes first, so the strip also sees the added quotes. For example, abc
 				// becomes "abc" and then has every occurrence of the lookup string removed.
-				if (!atLineStart)
+				if (!quoteValues)
 				{
 					result = StripText(text);
 				}
@@ -92,13 +92,11 @@ namespace App.HardwareIdentity
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			private void MarkFinished()
+			private void ThrowIfNoHeader()
 			{
 				ThrowIfDisposed();
-				// Only Finished returns quietly. Initial and Started throw, since nothing has been
-				// finished yet, and Closed throws the same message ThrowIfDisposed uses. A state
-				// not listed here also falls through without an error.
-				BigIntegerOps.WriterState state = this.state;
+				// Initial and Started throw, since no section header has been written yet, and
+				// Closed throws the same message ThrowIfDisposed uses. Writing and Finished pass.
 				switch (state)
 				{
 					case BigIntegerOps.WriterState.Initial:
@@ -116,7 +114,7 @@ namespace App.HardwareIdentity
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			private void ThrowIfDisposed()
 			{
-				// This checks the writer state, not the disposed flag; both Dispose and Dispose2
+				// This checks the writer state, not the disposed flag; both Dispose and Close
 				// set the state to Closed.
 				if (state == BigIntegerOps.WriterState.Closed)
 				{
@@ -125,18 +123,18 @@ namespace App.HardwareIdentity
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			private string FormatDelimited(string text)
+			private string FormatComment(string text)
 			{
 				// A null field becomes an empty string, not a delimiter with nothing after it.
 				if (text == null)
 				{
 					return "";
 				}
-				// The result is lookup string, separator, lookup string, text, joined in that
+				// The result is lookup string, commentChar, lookup string, text, joined in that
 				// order.
 				object[] obj = new object[4];
 				obj[0] = StringTable.StringLookup.GetString(576);
-				obj[1] = separator;
+				obj[1] = commentChar;
 				obj[2] = StringTable.StringLookup.GetString(576);
 				obj[3] = text;
 				return (string)ConcatObjectArray(obj);
@@ -145,16 +143,16 @@ namespace App.HardwareIdentity
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			private void WriteRaw(string text)
 			{
-				// The current contents of buffer are put before every write. The buffer is not
-				// cleared here, so the same prefix repeats on each line.
-				WriteToWriter(innerWriter, ConcatTwoStrings(buffer.ToString(), text));
+				// The indent text is put before every write. It is not cleared here, so the same
+				// prefix repeats on each line.
+				WriteToWriter(innerWriter, ConcatTwoStrings(indentText.ToString(), text));
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			private void WriteLine(string text)
 			{
-				// Every line ends with presetText, not Environment.NewLine.
-				WriteRaw((string)ConcatTwoStrings(text, presetText));
+				// Every line ends with lineEnding, not Environment.NewLine.
+				WriteRaw((string)ConcatTwoStrings(text, lineEnding));
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -383,13 +381,13 @@ namespace App.HardwareIdentity
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void CopyTo2(DictionaryEntry[] array, int index)
+			public void CopyEntriesTo(DictionaryEntry[] array, int index)
 			{
 				HashCopyTo(hashTable, array, index);
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void Insert2(int index, object key, object value)
+			public void Insert(int index, object key, object value)
 			{
 				// An index equal to Count is allowed and appends at the end. Larger or negative
 				// values are rejected before either store changes.
@@ -411,7 +409,7 @@ namespace App.HardwareIdentity
 			}
 
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			public void RemoveAt2(int index)
+			public void RemoveAt(int index)
 			{
 				if (index >= Count)
 				{
@@ -448,7 +446,7 @@ namespace App.HardwareIdentity
 				[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 				get
 				{
-					// Count comes from the list, which Add, Insert2 and the removals keep equal in
+					// Count comes from the list, which Add, Insert and the removals keep equal in
 					// size to the hash table.
 					return GetListCount(entries);
 				}

@@ -220,7 +220,7 @@ namespace App.HardwareIdentity
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static object ScaleCore(object number, uint factor)
             {
-                return MultiplyAddInto(number, factor);
+                return MultiplyByWord(number, factor);
             }
 
             /// <summary>

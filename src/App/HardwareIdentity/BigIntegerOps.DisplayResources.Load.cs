@@ -271,7 +271,7 @@ namespace App.HardwareIdentity
 
 			internal static void ClearAlgorithm(object algorithm) => ((AsymmetricAlgorithm)algorithm).Clear();
 
-			internal static object SetGroupEntry(object group, object key, object value, object comment) => ((ElementGroup)group).seFWD8eLjJ((string)key, (string)value, (string)comment);
+			internal static object SetGroupEntry(object group, object key, object value, object comment) => ((ElementGroup)group).SetCommentedElement((string)key, (string)value, (string)comment);
 
 			internal static object ReadHolderValue(object holder) => ((Builder)holder).KeyBytes();
 

@@ -18,10 +18,10 @@ namespace App.HardwareIdentity
 				{
 					// The name is already present, so the existing entry is updated in place
 					// rather than replaced. It keeps its position in the list-backed table, and
-					// its target is reset to the group's current target.
+					// its comment is reset to the group's current comment.
 					element = (Element)GetTableItem(elementTable, name);
 					SetElementValue(element, value);
-					SetElementTarget(element, currentTarget);
+					SetElementComment(element, currentComment);
 					return;
 				}
 				// A new name always creates a key/value entry with no comment text. The entry is
@@ -31,7 +31,7 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public void AddNumberedElements(string text)
+			public void AddComment(string text)
 			{
 				// The key is a fixed prefix followed by the counter, so each call yields a
 				// distinct key. For example, with nextNumber at 3, the key ends in "3" and the
@@ -46,11 +46,11 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public void AddUnnamedElements()
+			public void AddBlankLine()
 			{
 				// A numbered comment entry with null text still takes a number and a slot in the
 				// table.
-				AddNumberedElements(null);
+				AddComment(null);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -142,9 +142,9 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void SetElementTarget(object element, object target)
+			internal static void SetElementComment(object element, object comment)
 			{
-				((Element)element).SetTarget((string)target);
+				((Element)element).SetComment((string)comment);
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -352,19 +352,19 @@ namespace App.HardwareIdentity
 		{
 			private int indentLevel;
 
-			private bool atLineStart;
+			private bool quoteValues;
 
 			private WriterState state;
 
-			private char separator;
+			private char commentChar;
 
 			private char keyValueSeparator;
 
 			private object innerWriter;
 
-			private object presetText;
+			private object lineEnding;
 
-			private object buffer;
+			private object indentText;
 
 			private object baseStream;
 
@@ -387,27 +387,27 @@ namespace App.HardwareIdentity
 						throw new ArgumentException(StringTable.StringLookup.GetString(3392));
 					}
 					indentLevel = value;
-					// The padding buffer is cleared and rebuilt to exactly value spaces. Setting
-					// Indent to 4 leaves "    " in the buffer, and 0 leaves it empty.
-					RemoveBuilderRange(buffer, 0, GetBuilderLength(buffer));
+					// The indent text is cleared and rebuilt to exactly value spaces. Setting
+					// Indent to 4 leaves "    " in it, and 0 leaves it empty.
+					RemoveBuilderRange(indentText, 0, GetBuilderLength(indentText));
 					for (int i = 0; i < value; i++)
 					{
-						AppendBuilderChar(buffer, ' ');
+						AppendBuilderChar(indentText, ' ');
 					}
 				}
 			}
 
-			public bool AtLineStart
+			public bool QuoteValues
 			{
 				[MethodImpl(MethodImplOptions.NoInlining)]
 				get
 				{
-					return atLineStart;
+					return quoteValues;
 				}
 				[MethodImpl(MethodImplOptions.NoInlining)]
 				set
 				{
-					atLineStart = value;
+					quoteValues = value;
 				}
 			}
 
@@ -420,17 +420,17 @@ namespace App.HardwareIdentity
 				}
 			}
 
-			public char Separator
+			public char CommentChar
 			{
 				[MethodImpl(MethodImplOptions.NoInlining)]
 				get
 				{
-					return separator;
+					return commentChar;
 				}
 				[MethodImpl(MethodImplOptions.NoInlining)]
 				set
 				{
-					separator = value;
+					commentChar = value;
 				}
 			}
 
@@ -463,12 +463,12 @@ namespace App.HardwareIdentity
 				// This runs before any field is set, matching the order used by the group
 				// collection's constructor.
 				InitializeRuntime();
-				// The defaults are ';' between fields and '=' between a key and its value. Both
+				// The defaults are ';' before a comment and '=' between a key and its value. Both
 				// can be changed later through the properties.
-				separator = ';';
+				commentChar = ';';
 				keyValueSeparator = '=';
-				presetText = StringTable.StringLookup.GetString(3450);
-				buffer = new StringBuilder();
+				lineEnding = StringTable.StringLookup.GetString(3450);
+				indentText = new StringBuilder();
 				innerWriter = w;
 				// Only a StreamWriter exposes an underlying stream. For any other TextWriter,
 				// BaseStream stays null.
@@ -480,7 +480,7 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public void Dispose2()
+			public void Close()
 			{
 				CloseWriter(innerWriter);
 				// The inner writer is closed before the state is recorded as Closed. If closing
@@ -489,7 +489,7 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public void Flush2()
+			public void Flush()
 			{
 				FlushWriter(innerWriter);
 			}
@@ -519,47 +519,43 @@ namespace App.HardwareIdentity
 				state = WriterState.Writing;
 				// The attribute uses the same opening and closing text as a header, followed by
 				// the delimited value on the same line.
-				WriteLine((string)ConcatFourStrings(StringTable.StringLookup.GetString(3458), name, StringTable.StringLookup.GetString(3464), FormatDelimited(value)));
+				WriteLine((string)ConcatFourStrings(StringTable.StringLookup.GetString(3458), name, StringTable.StringLookup.GetString(3464), FormatComment(value)));
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public void WriteNamedValue(string name, string value)
 			{
-				// Unlike the header and attribute writers, these methods call MarkFinished instead
+				// Unlike the header and attribute writers, these methods call ThrowIfNoHeader instead
 				// of the disposed check.
-				MarkFinished();
+				ThrowIfNoHeader();
 				// The line is built as the name, the same spacer text on both sides of the
-				// key/value separator character, and then the escaped value. Slot 4 is filled
-				// after the array is created.
+				// key/value separator character, and then the escaped value.
 				object[] obj = new object[5]
 				{
 					name,
 					StringTable.StringLookup.GetString(576),
 					keyValueSeparator,
 					StringTable.StringLookup.GetString(576),
-					null
+					EscapeField(value)
 				};
-				obj[4] = EscapeField(value);
 				WriteLine((string)ConcatObjectArray(obj));
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public void WriteNamedValueWithSuffix(string name, string value, string suffix)
+			public void WriteNamedValueWithComment(string name, string value, string comment)
 			{
-				MarkFinished();
+				ThrowIfNoHeader();
+				// The comment is formatted as an attribute value is, while the value is escaped
+				// as a field.
 				object[] obj = new object[6]
 				{
 					name,
 					StringTable.StringLookup.GetString(576),
 					keyValueSeparator,
 					StringTable.StringLookup.GetString(576),
-					null,
-					null
+					EscapeField(value),
+					FormatComment(comment)
 				};
-				obj[4] = EscapeField(value);
-				// The suffix goes through the same delimiting as an attribute value, while the
-				// main value is escaped as a field.
-				obj[5] = FormatDelimited(suffix);
 				WriteLine((string)ConcatObjectArray(obj));
 			}
 		}

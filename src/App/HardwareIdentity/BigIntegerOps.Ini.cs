@@ -83,19 +83,19 @@ namespace App.HardwareIdentity
 						if (element.GetKind() == ElementKind.Comment)
 						{
 							// A comment entry with null text is a blank line.
-							writer.WriteComment(element.GetTarget());
+							writer.WriteComment(element.GetComment());
 						}
-						else if (element.GetTarget() == null)
+						else if (element.GetComment() == null)
 						{
 							writer.WriteNamedValue(element.Name, element.GetValue());
 						}
 						else
 						{
-							writer.WriteNamedValueWithSuffix(element.Name, element.GetValue(), element.GetTarget());
+							writer.WriteNamedValueWithComment(element.Name, element.GetValue(), element.GetComment());
 						}
 					}
 				}
-				writer.Flush2();
+				writer.Flush();
 			}
 
 			/// <summary>
@@ -125,7 +125,7 @@ namespace App.HardwareIdentity
 						case ElementKind.Value:
 							if (group != null)
 							{
-								group.seFWD8eLjJ(reader.GetName(), reader.GetValue(), reader.GetComment());
+								group.SetCommentedElement(reader.GetName(), reader.GetValue(), reader.GetComment());
 							}
 							break;
 
@@ -134,11 +134,11 @@ namespace App.HardwareIdentity
 							{
 								if (reader.GetComment() != null)
 								{
-									group.AddNumberedElements(reader.GetComment());
+									group.AddComment(reader.GetComment());
 								}
 								else
 								{
-									group.AddUnnamedElements();
+									group.AddBlankLine();
 								}
 							}
 							break;
@@ -147,12 +147,11 @@ namespace App.HardwareIdentity
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			internal static void CloseReader(object reader) => ((DelimitedReader)reader).Close2();
+			internal static void CloseReader(object reader) => ((DelimitedReader)reader).Close();
 		}
 
 		/// <summary>
 		/// One entry of a group: a key with its value, or a comment (null text for a blank line).
-		/// The target is the entry's comment text.
 		/// </summary>
 		internal sealed class Element
 		{
@@ -162,7 +161,7 @@ namespace App.HardwareIdentity
 
 			private ElementKind kind;
 
-			private string target;
+			private string comment;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public Element(string name, string value, ElementKind kind, string comment)
@@ -170,7 +169,7 @@ namespace App.HardwareIdentity
 				this.name = name;
 				this.value = value;
 				this.kind = kind;
-				target = comment;
+				this.comment = comment;
 			}
 
 			public string Name
@@ -192,10 +191,10 @@ namespace App.HardwareIdentity
 			public ElementKind GetKind() => kind;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public string GetTarget() => target;
+			public string GetComment() => comment;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public void SetTarget(string target) => this.target = target;
+			public void SetComment(string comment) => this.comment = comment;
 		}
 
 		internal sealed partial class ElementGroup
@@ -208,7 +207,7 @@ namespace App.HardwareIdentity
 			private int nextNumber;
 
 			// Comment given to entries that SetElement updates; no caller sets it.
-			private string currentTarget;
+			private string currentComment;
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public ElementGroup(string name)
@@ -281,14 +280,14 @@ namespace App.HardwareIdentity
 			/// new entry is appended. Returns the entry.
 			/// </summary>
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public Element seFWD8eLjJ(string key, string value, string comment)
+			public Element SetCommentedElement(string key, string value, string comment)
 			{
 				Element element;
 				if (ContainsElement(key))
 				{
 					element = (Element)GetTableItem(elementTable, key);
 					SetElementValue(element, value);
-					SetElementTarget(element, comment);
+					SetElementComment(element, comment);
 					return element;
 				}
 				element = new Element(key, value, ElementKind.KeyValue, comment);

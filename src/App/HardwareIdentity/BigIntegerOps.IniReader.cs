@@ -7,7 +7,7 @@ namespace App.HardwareIdentity {
     internal sealed partial class BigIntegerOps {
         /// <summary>
         /// The reader's progress: Ready before the first value, Reading while values are read,
-        /// Finished at the end of the input and Closed after Close2.
+        /// Finished at the end of the input and Closed after Close.
         /// </summary>
         internal enum ReaderState {
             Ready = 0,
@@ -60,71 +60,71 @@ namespace App.HardwareIdentity {
             // Line (from 1) and position in the line (from 1) of the next character.
             private int lineNumber;
 
-            private int fieldIndex;
+            private int linePosition;
 
             // What the last value was: Start (blank or comment line), Value (key) or RowEnd (section).
-            private ElementKind rowState;
+            private ElementKind kind;
 
             // Key or section name.
-            private object fieldBuilder;
+            private object nameBuilder;
 
             // Value of a key.
-            private object rowBuilder;
+            private object valueBuilder;
 
             // Comment text.
-            private object lineBuilder;
+            private object commentBuilder;
 
             // True once a comment has been read for the current value; the comment has then taken
             // the rest of the line, its line break included.
-            private bool rowEnded;
+            private bool hasComment;
 
             // Characters that start a comment.
             private object delimiters;
 
             // Characters that separate a key from its value.
-            private object i1aW7WAjle;
+            private object keyValueSeparators;
 
             private object source;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public ElementKind GetKind() => rowState;
+            public ElementKind GetKind() => kind;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public string GetName() => ((StringBuilder)fieldBuilder).ToString();
+            public string GetName() => ((StringBuilder)nameBuilder).ToString();
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public string GetValue() => ((StringBuilder)rowBuilder).ToString();
+            public string GetValue() => ((StringBuilder)valueBuilder).ToString();
 
             /// <summary>
             /// Gets the comment read with the current value, or null when there was none.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public string GetComment() => rowEnded ? ((StringBuilder)lineBuilder).ToString() : null;
+            public string GetComment() => hasComment ? ((StringBuilder)commentBuilder).ToString() : null;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public int GetLineNumber() => lineNumber;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public int GetLinePosition() => fieldIndex;
+            public int GetLinePosition() => linePosition;
 
             /// <summary>
             /// Returns the next character without consuming it, or -1 at the end of the input.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private int RTg9hfCRPF() => PeekChar(source);
+            private int PeekNext() => PeekChar(source);
 
             /// <summary>
             /// Consumes and returns the next character, or -1 at the end of the input, keeping the
             /// line number and position up to date.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private int aDg9rIEFic() {
+            private int ReadNext() {
                 int next = ReadChar(source);
                 if (next == '\n') {
                     lineNumber++;
-                    fieldIndex = 1;
+                    linePosition = 1;
                 } else if (next != -1) {
-                    fieldIndex++;
+                    linePosition++;
                 }
                 return next;
             }
@@ -133,19 +133,19 @@ namespace App.HardwareIdentity {
             /// True for a character that starts a comment.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private bool vIY9SfPdec(int next) => next != -1 && ContainsChar(delimiters, (char)next);
+            private bool IsCommentStart(int next) => next != -1 && ContainsChar(delimiters, (char)next);
 
             /// <summary>
             /// True for a character that separates a key from its value.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private bool Cn09p7KVYU(int next) => next != -1 && ContainsChar(i1aW7WAjle, (char)next);
+            private bool IsKeyValueSeparator(int next) => next != -1 && ContainsChar(keyValueSeparators, (char)next);
 
             /// <summary>
             /// True for a line break or the end of the input.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private bool IvW9X2oxRR(int next) => next == '\n' || next == -1;
+            private bool IsLineEnd(int next) => next == '\n' || next == -1;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             private static bool IsBlank(int next) => next == ' ' || next == '\t' || next == '\r';
@@ -154,9 +154,9 @@ namespace App.HardwareIdentity {
             /// Consumes one blank character, if the next character is one.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private void Juf9cTxaql() {
-                if (IsBlank(RTg9hfCRPF())) {
-                    aDg9rIEFic();
+            private void SkipBlank() {
+                if (IsBlank(PeekNext())) {
+                    ReadNext();
                 }
             }
 
@@ -164,9 +164,9 @@ namespace App.HardwareIdentity {
             /// Consumes every blank character up to the next other character.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private void cFe9gKIMSI() {
-                while (IsBlank(RTg9hfCRPF())) {
-                    aDg9rIEFic();
+            private void SkipBlanks() {
+                while (IsBlank(PeekNext())) {
+                    ReadNext();
                 }
             }
 
@@ -174,13 +174,13 @@ namespace App.HardwareIdentity {
             /// Reads a key's value up to a comment or the end of the line, then the rest of the line.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private void aZC9ABgtEj() {
-                int next = RTg9hfCRPF();
-                while (!IvW9X2oxRR(next) && !vIY9SfPdec(next)) {
-                    ((StringBuilder)rowBuilder).Append((char)aDg9rIEFic());
-                    next = RTg9hfCRPF();
+            private void ReadValueText() {
+                int next = PeekNext();
+                while (!IsLineEnd(next) && !IsCommentStart(next)) {
+                    ((StringBuilder)valueBuilder).Append((char)ReadNext());
+                    next = PeekNext();
                 }
-                EmitField((StringBuilder)rowBuilder);
+                TrimBuilder((StringBuilder)valueBuilder);
                 ReadLineEnd();
             }
 
@@ -189,18 +189,18 @@ namespace App.HardwareIdentity {
             /// the rest of the line.
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private void V359o1ggVl() {
-                rowState = ElementKind.RowEnd;
-                aDg9rIEFic();
-                int next = RTg9hfCRPF();
-                while (next != ']' && !IvW9X2oxRR(next)) {
-                    ((StringBuilder)fieldBuilder).Append((char)aDg9rIEFic());
-                    next = RTg9hfCRPF();
+            private void ReadSection() {
+                kind = ElementKind.RowEnd;
+                ReadNext();
+                int next = PeekNext();
+                while (next != ']' && !IsLineEnd(next)) {
+                    ((StringBuilder)nameBuilder).Append((char)ReadNext());
+                    next = PeekNext();
                 }
                 if (next == ']') {
-                    aDg9rIEFic();
+                    ReadNext();
                 }
-                EmitField((StringBuilder)fieldBuilder);
+                TrimBuilder((StringBuilder)nameBuilder);
                 ReadLineEnd();
             }
 
@@ -211,16 +211,16 @@ namespace App.HardwareIdentity {
             [MethodImpl(MethodImplOptions.NoInlining)]
             private void ReadLineEnd() {
                 while (true) {
-                    int next = RTg9hfCRPF();
-                    if (vIY9SfPdec(next)) {
-                        aDg9rIEFic();
-                        ReadLineBody();
+                    int next = PeekNext();
+                    if (IsCommentStart(next)) {
+                        ReadNext();
+                        ReadComment();
                         return;
                     }
                     if (next == -1) {
                         return;
                     }
-                    aDg9rIEFic();
+                    ReadNext();
                     if (next == '\n') {
                         return;
                     }

@@ -19,7 +19,7 @@ namespace Robotics.Tests
             table.Add("a", 2);
             table["c"] = 3;
             table["b"] = 10;
-            table.Insert2(0, "z", 0);
+            table.Insert(0, "z", 0);
             table.SetValueAt(2, 20);
             Assert.Equal(new object[] { "z", "b", "a", "c" }, new ArrayList(table.Keys).ToArray());
             Assert.Equal(new object[] { 0, 10, 20, 3 }, new ArrayList(table.Values).ToArray());
@@ -27,7 +27,7 @@ namespace Robotics.Tests
             Assert.Equal(10, table.GetValueAt(1));
 
             table.Remove("b");
-            table.RemoveAt2(0);
+            table.RemoveAt(0);
             var keys = new ArrayList();
             foreach (DictionaryEntry entry in table)
             {
@@ -46,8 +46,8 @@ namespace Robotics.Tests
             var table = new BigIntegerOps.ListBackedDictionary();
             table.Add("a", 1);
             Action call = operation == 0 ? () => table.SetValueAt(1, 2)
-                : operation == 1 ? () => table.Insert2(2, "b", 2)
-                : (Action)(() => table.RemoveAt2(1));
+                : operation == 1 ? () => table.Insert(2, "b", 2)
+                : (Action)(() => table.RemoveAt(1));
             Assert.Throws<ArgumentOutOfRangeException>(call);
             Assert.Single(table);
         }
@@ -57,8 +57,8 @@ namespace Robotics.Tests
         {
             var group = new BigIntegerOps.ElementGroup("Motor");
             group.SetElement("speed", "1200");
-            group.AddNumberedElements("note");
-            group.AddUnnamedElements();
+            group.AddComment("note");
+            group.AddBlankLine();
             group.SetElement("mode", "auto");
             group.SetElement("speed", "900");
             group.RemoveElement("mode");
@@ -67,8 +67,8 @@ namespace Robotics.Tests
             Assert.Equal("900", group.GetValue("speed"));
             Assert.Null(group.GetValue("mode"));
             Assert.Equal(new[] { "speed", "#33180", "#33181" }, new[] { group.GetElementAt(0).Name, group.GetElementAt(1).Name, group.GetElementAt(2).Name });
-            Assert.Equal("note", group.GetElementAt(1).GetTarget());
-            Assert.Null(group.GetElementAt(2).GetTarget());
+            Assert.Equal("note", group.GetElementAt(1).GetComment());
+            Assert.Null(group.GetElementAt(2).GetComment());
             Assert.Equal(new[] { "speed" }, group.GetKeys());
         }
 
@@ -138,8 +138,8 @@ namespace Robotics.Tests
             Assert.Equal("#3138", error.Message);
             Assert.Equal(2, error.LineNumber);
 
-            Assert.Throws<ArgumentException>(() => reader.SetBuffer(new char[0]));
-            Assert.Equal(new[] { '=' }, reader.GetBuffer());
+            Assert.Throws<ArgumentException>(() => reader.SetKeyValueSeparators(new char[0]));
+            Assert.Equal(new[] { '=' }, reader.GetKeyValueSeparators());
         }
 
         [Fact]
@@ -148,7 +148,7 @@ namespace Robotics.Tests
             var source = new StringReader(Text);
             var reader = new BigIntegerOps.DelimitedReader(source);
             reader.ReadValue();
-            reader.Close2();
+            reader.Close();
             Assert.Equal(BigIntegerOps.ReaderState.Closed, reader.GetState());
             Assert.Throws<ObjectDisposedException>(() => source.Peek());
 
@@ -167,7 +167,7 @@ namespace Robotics.Tests
             writer.WriteComment("top");
             writer.WriteHeader("Motor");
             writer.WriteNamedValue("speed", "1200");
-            writer.WriteNamedValueWithSuffix("mode", "auto", "note");
+            writer.WriteNamedValueWithComment("mode", "auto", "note");
             writer.EndRecord();
             writer.Indent = 2;
             writer.WriteComment(null);
@@ -185,7 +185,7 @@ namespace Robotics.Tests
             writer.WriteComment("top");
             Assert.Throws<InvalidOperationException>(() => writer.WriteNamedValue("speed", "1200"));
 
-            writer.Dispose2();
+            writer.Close();
             Assert.Equal(BigIntegerOps.WriterState.Closed, writer.State);
             Assert.Throws<InvalidOperationException>(() => writer.WriteHeader("Motor"));
 

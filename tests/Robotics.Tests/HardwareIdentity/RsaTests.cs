@@ -62,7 +62,7 @@ namespace Robotics.Tests
         [InlineData(0x7FFFFFFFu, new uint[] { 0xFFFFFFFEu })]
         public void MultiplyAddIntoCarriesIntoNewWord(uint word, uint[] expected)
         {
-            Assert.Equal(expected, Words(Helper("MultiplyAddInto", (BigIntegerOps.BigNumber)word, 2u)));
+            Assert.Equal(expected, Words(Helper("MultiplyByWord", (BigIntegerOps.BigNumber)word, 2u)));
         }
 
         [Theory]
@@ -86,11 +86,11 @@ namespace Robotics.Tests
         [Fact]
         public void ModExpInvertsOverMultiWordModulus()
         {
-            object inverse = Helper("ModExp", new BigIntegerOps.BigNumber(Key.Q), new BigIntegerOps.BigNumber(Key.P));
+            object inverse = Helper("ModularInverse", new BigIntegerOps.BigNumber(Key.Q), new BigIntegerOps.BigNumber(Key.P));
             Assert.Equal(Words(new BigIntegerOps.BigNumber(Key.InverseQ)), Words(inverse));
 
             BigIntegerOps.BigNumber shared = new BigIntegerOps.BigNumber(Hex("030000000000000000"));
-            ArithmeticException error = Assert.Throws<ArithmeticException>(() => Helper("ModExp", (BigIntegerOps.BigNumber)6u, shared));
+            ArithmeticException error = Assert.Throws<ArithmeticException>(() => Helper("ModularInverse", (BigIntegerOps.BigNumber)6u, shared));
             Assert.Equal("#2516", error.Message);
         }
 
