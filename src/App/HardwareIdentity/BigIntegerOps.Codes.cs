@@ -167,7 +167,7 @@ namespace App.HardwareIdentity
 			memoryStream.Write((byte[])@byte, 0, ((Array)@byte).Length);
 			SetStreamPosition(memoryStream, 0L);
 			BigIntegerOps ops = new BigIntegerOps();
-			return (string)PassThroughObject(RunSecondTransform(ops, memoryStream, true));
+			return (string)FormatBytesAsText(RunSecondTransform(ops, memoryStream, true));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -185,7 +185,7 @@ namespace App.HardwareIdentity
 			SetStreamPosition(memoryStream, 0L);
 			BigIntegerOps ops = new BigIntegerOps();
 			byte[] result = (byte[])RunThirdTransform(ops, memoryStream, key, true);
-			return (string)ForwardObject(BytesToString(result));
+			return (string)HashSha256Base64(BytesToString(result));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -9,15 +9,15 @@ namespace App.HardwareIdentity
     internal sealed partial class BigIntegerOps
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetSegmentOne() =>
+        internal static object LoadFirstNonEmptyWmiValue() =>
             QueryFirstNonEmptyWmiValue();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetSegmentTwo() =>
+        internal static object LoadWmiValueFallback() =>
             QueryWmiValueFallback();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetSegmentThree() =>
+        internal static object LoadWmiValueAlternate() =>
             QueryWmiValueAlternate();
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -49,7 +49,7 @@ namespace App.HardwareIdentity
             ((BigIntegerOps)instance).DecryptStream((MemoryStream)stream, flag);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object PassThroughObject(object value) =>
+        internal static object FormatBytesAsText(object value) =>
             BytesToText(value);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,7 +57,7 @@ namespace App.HardwareIdentity
             ((BigIntegerOps)instance).EncryptStream((MemoryStream)stream, (byte[])key, flag);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ForwardObject(object value) =>
+        internal static object HashSha256Base64(object value) =>
             ComputeSha256Base64(value);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -88,15 +88,15 @@ namespace App.HardwareIdentity
 
             internal static bool IsCancelled;
 
-            private static object DefaultText;
+            private static object FirstKeyPart;
 
             private static object ThirdKeyPart;
 
-            private static object ItemList;
+            private static object SecondKeyParts;
 
             private static object FourthKeyPart;
 
-            private static bool IsEnabled;
+            private static bool SystemDataCollected;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static string LoadLabel() =>
@@ -107,13 +107,13 @@ namespace App.HardwareIdentity
             {
                 // The four flags pass through unchanged to the blob builder, so the hardware
                 // sources that feed the key follow from these flags alone.
-                string key = (string)ForwardFourFlags(first, second, third, fourth);
-                byte[] trailingBytes = (byte[])ForwardValue(key);
-                // RunStartup is called after the trailing bytes are computed but before the
-                // leading bytes. Keep this order if either step relies on state that RunStartup
+                string key = (string)GetSelectorText(first, second, third, fourth);
+                byte[] trailingBytes = (byte[])ComputeTextDigest(key);
+                // EnsureCrcTable is called after the trailing bytes are computed but before the
+                // leading bytes. Keep this order if either step relies on state that EnsureCrcTable
                 // sets up.
-                RunStartup();
-                byte[] leadingBytes = (byte[])ResolveTarget(key);
+                EnsureCrcTable();
+                byte[] leadingBytes = (byte[])ComputeCrc32(key);
                 // The blob text has been used by both byte steps and is not needed again, so the
                 // variable is reused to build the key text.
                 key = "";
@@ -151,10 +151,10 @@ namespace App.HardwareIdentity
                 // This follows the same layout as BuildKeyFromBytes and differs only in where the
                 // text comes from. A change to grouping or length must be made in all three
                 // builders, or keys from different paths will no longer match.
-                string key = (string)BuildSecondaryBlob(first, second, third, fourth);
-                byte[] trailingBytes = (byte[])ForwardValue(key);
-                RunStartup();
-                byte[] leadingBytes = (byte[])ResolveTarget(key);
+                string key = (string)GetFilterText(first, second, third, fourth);
+                byte[] trailingBytes = (byte[])ComputeTextDigest(key);
+                EnsureCrcTable();
+                byte[] leadingBytes = (byte[])ComputeCrc32(key);
                 key = "";
                 for (int i = 0; i < leadingBytes.Length; i++)
                     key = (string)ConcatStrings(key,
@@ -181,10 +181,10 @@ namespace App.HardwareIdentity
             {
                 // This is the third copy of the same layout and shares the same twenty-character
                 // minimum.
-                string key = (string)BuildTertiaryBlob(first, second, third, fourth);
-                byte[] trailingBytes = (byte[])ForwardValue(key);
-                RunStartup();
-                byte[] leadingBytes = (byte[])ResolveTarget(key);
+                string key = (string)GetFirstToken(first, second, third, fourth);
+                byte[] trailingBytes = (byte[])ComputeTextDigest(key);
+                EnsureCrcTable();
+                byte[] leadingBytes = (byte[])ComputeCrc32(key);
                 key = "";
                 for (int i = 0; i < leadingBytes.Length; i++)
                     key = (string)ConcatStrings(key,
@@ -208,15 +208,15 @@ namespace App.HardwareIdentity
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static string ResolveToken(bool first, bool second, bool third, bool fourth) =>
-                (string)BuildQuaternaryBlob(first, second, third, fourth);
+                (string)GetByteDigest(first, second, third, fourth);
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static string ResolveAlias(bool first, bool second, bool third, bool fourth) =>
-                (string)BuildQuinaryBlob(first, second, third, fourth);
+                (string)GetByteDigestAlt(first, second, third, fourth);
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static string ResolveFallback(bool first, bool second, bool third, bool fourth) =>
-                (string)BuildSenaryBlob(first, second, third, fourth);
+                (string)GetSecondToken(first, second, third, fourth);
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             private ColorCodec()
@@ -241,8 +241,8 @@ namespace App.HardwareIdentity
             ParseByte(SubstringOf(text, 6, 3)));
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public static void CopyBytes(object source, object target) =>
-                DrawIconAt(target, source, 0, 0);
+            public static void DrawIcon(object icon, object graphics) =>
+                DrawIconAt(graphics, icon, 0, 0);
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static bool ValidateKeyParts(object key, bool checkFirst, bool checkSecond, bool checkThird, bool checkFourth)
@@ -258,17 +258,17 @@ namespace App.HardwareIdentity
                 // group may be present or missing and is never compared.
                 if (GetTextLength(text) < 16)
                     return false;
-                // RunDeferred runs before the comparisons, after the cheap null and length checks.
-                // The expected parts DefaultText, ThirdKeyPart, ItemList and FourthKeyPart are all
-                // read after this call.
-                RunDeferred();
+                // EnsureSystemDataCollected runs before the comparisons, after the cheap null and
+                // length checks. The expected parts FirstKeyPart, ThirdKeyPart, SecondKeyParts and
+                // FourthKeyPart are all read after this call.
+                EnsureSystemDataCollected();
                 // The first and third groups must equal one fixed value each. The second and
                 // fourth groups only need to appear in a list. Each check is skipped when its flag
                 // is false, so with all four flags false any key of sixteen or more characters
                 // passes.
-                if (checkFirst && NotEqualText(SubstringOf(text, 0, 4), DefaultText))
+                if (checkFirst && NotEqualText(SubstringOf(text, 0, 4), FirstKeyPart))
                     return false;
-                if (checkSecond && !ListContains(ItemList, SubstringOf(text, 4, 4)))
+                if (checkSecond && !ListContains(SecondKeyParts, SubstringOf(text, 4, 4)))
                     return false;
                 if (checkThird && NotEqualText(SubstringOf(text, 8, 4), ThirdKeyPart))
                     return false;

@@ -162,7 +162,7 @@ namespace App.HardwareIdentity
       {
         // There is no try block here. If the call throws, the flag stays false and the next call
         // tries again.
-        BigIntegerOps.cachedMachineKey = GetSegmentOne();
+        BigIntegerOps.cachedMachineKey = LoadFirstNonEmptyWmiValue();
         BigIntegerOps.cachedMachineKeyReady = true;
       }
       return (string) BigIntegerOps.cachedMachineKey;
@@ -215,7 +215,7 @@ namespace App.HardwareIdentity
       // Computed once, and the cache holds whatever the first successful call returned.
       if (!BigIntegerOps.cachedSecondaryValueReady)
       {
-        BigIntegerOps.cachedSecondaryValue = GetSegmentTwo();
+        BigIntegerOps.cachedSecondaryValue = LoadWmiValueFallback();
         BigIntegerOps.cachedSecondaryValueReady = true;
       }
       return (string) BigIntegerOps.cachedSecondaryValue;
@@ -265,7 +265,7 @@ namespace App.HardwareIdentity
       // Cached on first success. An exception leaves the flag false, so the next call retries.
       if (!BigIntegerOps.cachedTertiaryValueReady)
       {
-        BigIntegerOps.cachedTertiaryValue = GetSegmentThree();
+        BigIntegerOps.cachedTertiaryValue = LoadWmiValueAlternate();
         BigIntegerOps.cachedTertiaryValueReady = true;
       }
       return (string) BigIntegerOps.cachedTertiaryValue;

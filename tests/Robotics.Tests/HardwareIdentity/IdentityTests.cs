@@ -75,7 +75,7 @@ namespace Robotics.Tests
             // The empty first part adds no separator before the machine name.
             Assert.Equal(machine, BigIntegerOps.BuildFirstToken(true, false, false, true));
             Assert.Equal(composite + Separator + machine, BigIntegerOps.BuildFirstToken(false, false, true, true));
-            // Part E (the fallback address) is empty here but follows a non-empty text, so its
+            // The fourth part (GetFallbackMacAddress) is empty here but follows a non-empty text, so its
             // separator is added.
             Assert.Equal(composite + Separator, BigIntegerOps.BuildSecondToken(true, true, true, true));
             Assert.Equal(composite + Separator, ColorCodec.ResolveFallback(true, true, true, true));
@@ -185,14 +185,14 @@ namespace Robotics.Tests
         }
 
         [Fact]
-        public void CopyBytesDrawsTheIconOnTheGraphics()
+        public void DrawIconDrawsTheIconOnTheGraphics()
         {
             using (Bitmap bitmap = new Bitmap(48, 48))
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
                     graphics.Clear(Color.White);
-                    ColorCodec.CopyBytes(SystemIcons.Error, graphics);
+                    ColorCodec.DrawIcon(SystemIcons.Error, graphics);
                 }
                 bool drawn = false;
                 for (int x = 0; x < 32 && !drawn; x++)

@@ -178,7 +178,7 @@ namespace Robotics.Tests
         }
 
         [Fact]
-        public void CsvWriterRejectsNegativeIndentEarlyKeysAndWritesAfterDispose2()
+        public void CsvWriterRejectsNegativeIndentEarlyKeysAndWritesAfterClose()
         {
             var writer = new BigIntegerOps.CsvWriter(new StringWriter());
             Assert.Throws<ArgumentException>(() => writer.Indent = -1);

@@ -60,7 +60,7 @@ namespace Robotics.Tests
         [Theory]
         [InlineData(0xFFFFFFFFu, new uint[] { 0xFFFFFFFEu, 1u })]
         [InlineData(0x7FFFFFFFu, new uint[] { 0xFFFFFFFEu })]
-        public void MultiplyAddIntoCarriesIntoNewWord(uint word, uint[] expected)
+        public void MultiplyByWordCarriesIntoNewWord(uint word, uint[] expected)
         {
             Assert.Equal(expected, Words(Helper("MultiplyByWord", (BigIntegerOps.BigNumber)word, 2u)));
         }
@@ -84,7 +84,7 @@ namespace Robotics.Tests
         }
 
         [Fact]
-        public void ModExpInvertsOverMultiWordModulus()
+        public void ModularInverseInvertsOverMultiWordModulus()
         {
             object inverse = Helper("ModularInverse", new BigIntegerOps.BigNumber(Key.Q), new BigIntegerOps.BigNumber(Key.P));
             Assert.Equal(Words(new BigIntegerOps.BigNumber(Key.InverseQ)), Words(inverse));

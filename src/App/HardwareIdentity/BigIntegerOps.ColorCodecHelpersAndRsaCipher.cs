@@ -22,29 +22,29 @@ namespace App.HardwareIdentity
                 HasHeader = true;
                 IsLoaded = true;
                 IsCancelled = false;
-                DefaultText = "";
+                FirstKeyPart = "";
                 ThirdKeyPart = "";
-                ItemList = new System.Collections.ArrayList();
+                SecondKeyParts = new System.Collections.ArrayList();
                 FourthKeyPart = new System.Collections.ArrayList();
-                IsEnabled = false;
+                SystemDataCollected = false;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object ForwardFourFlags(bool e, bool o, bool w, bool x)
+            internal static object GetSelectorText(bool e, bool o, bool w, bool x)
             {
                 return BigIntegerOps.BuildSelectorText(e, o, w, x);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object ForwardValue(object e)
+            internal static object ComputeTextDigest(object e)
             {
                 return BigIntegerOps.ProcessValue(e);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RunStartup()
+            internal static void EnsureCrcTable()
             {
                 BigIntegerOps.ByteHelpers.UpdateWithPolynomial();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object ResolveTarget(object e)
+            internal static object ComputeCrc32(object e)
             {
                 return BigIntegerOps.ByteHelpers.TransformBytes(e);
             }
@@ -74,27 +74,27 @@ namespace App.HardwareIdentity
                 return false;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object BuildSecondaryBlob(bool e, bool o, bool w, bool x)
+            internal static object GetFilterText(bool e, bool o, bool w, bool x)
             {
                 return BigIntegerOps.BuildFilterText(e, o, w, x);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object BuildTertiaryBlob(bool e, bool o, bool w, bool x)
+            internal static object GetFirstToken(bool e, bool o, bool w, bool x)
             {
                 return BigIntegerOps.BuildFirstToken(e, o, w, x);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object BuildQuaternaryBlob(bool e, bool o, bool w, bool x)
+            internal static object GetByteDigest(bool e, bool o, bool w, bool x)
             {
                 return BigIntegerOps.ComposeByteDigest(e, o, w, x);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object BuildQuinaryBlob(bool e, bool o, bool w, bool x)
+            internal static object GetByteDigestAlt(bool e, bool o, bool w, bool x)
             {
                 return BigIntegerOps.ComposeByteDigestAlt(e, o, w, x);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object BuildSenaryBlob(bool e, bool o, bool w, bool x)
+            internal static object GetSecondToken(bool e, bool o, bool w, bool x)
             {
                 return BigIntegerOps.BuildSecondToken(e, o, w, x);
             }
@@ -144,7 +144,7 @@ namespace App.HardwareIdentity
                 return ((string)e).Length;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static void RunDeferred()
+            internal static void EnsureSystemDataCollected()
             {
                 CollectSystemData();
             }
@@ -164,7 +164,7 @@ namespace App.HardwareIdentity
                 return System.Text.Encoding.Unicode;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object GetDefaultEncoding()
+            internal static object LoadAdapterMacAddress()
             {
                 return BigIntegerOps.GetAdapterMacAddress();
             }
@@ -179,12 +179,12 @@ namespace App.HardwareIdentity
                 return StringTable.StringLookup.Resolve(e);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object ResolveSetting()
+            internal static object LoadCompositeIdentifier()
             {
                 return BigIntegerOps.BuildCompositeIdentifier();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object ResolveProvider()
+            internal static object LoadPhysicalAddress()
             {
                 return BigIntegerOps.AdapterInfoReader.GetPhysicalAddress();
             }
@@ -224,17 +224,17 @@ namespace App.HardwareIdentity
                 ((System.IDisposable)e).Dispose();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object LoadProcessors()
+            internal static object LoadIpAddress()
             {
                 return BigIntegerOps.GetIpAddress();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object LoadBaseboards()
+            internal static object LoadFallbackMacAddress()
             {
                 return BigIntegerOps.GetFallbackMacAddress();
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            internal static object LoadDrives()
+            internal static object LoadMacAddress()
             {
                 return BigIntegerOps.GetMacAddress();
             }
@@ -270,7 +270,7 @@ namespace App.HardwareIdentity
 
             private object ModulusValue;
 
-            private object ExponentValue;
+            private object PublicExponent;
 
             private object PrimeP;
 
@@ -299,7 +299,7 @@ namespace App.HardwareIdentity
             public override void ImportParameters(System.Security.Cryptography.RSAParameters e)
             {
                 ModulusValue = new BigIntegerOps.BigNumber(e.Modulus);
-                ExponentValue = new BigIntegerOps.BigNumber(e.Exponent);
+                PublicExponent = new BigIntegerOps.BigNumber(e.Exponent);
                 PrimeP = !AreSameReference(e.P, null) ? new BigIntegerOps.BigNumber(e.P) : null;
                 PrimeQ = !AreSameReference(e.Q, null) ? new BigIntegerOps.BigNumber(e.Q) : null;
                 ExponentP = !AreSameReference(e.DP, null) ? new BigIntegerOps.BigNumber(e.DP) : null;
@@ -312,7 +312,7 @@ namespace App.HardwareIdentity
             {
                 System.Security.Cryptography.RSAParameters o = default(System.Security.Cryptography.RSAParameters);
                 o.Modulus = (byte[])ToByteArray(ModulusValue);
-                o.Exponent = (byte[])ToByteArray(ExponentValue);
+                o.Exponent = (byte[])ToByteArray(PublicExponent);
                 if (e)
                 {
                     o.P = (byte[])ToByteArray(PrimeP);
@@ -340,7 +340,7 @@ namespace App.HardwareIdentity
                 {
                     throw new System.ArgumentException(StringTable.StringLookup.GetString(2146));
                 }
-                o = (BigIntegerOps.BigNumber)ModularPower(o, ExponentValue, ModulusValue);
+                o = (BigIntegerOps.BigNumber)ModularPower(o, PublicExponent, ModulusValue);
                 byte[] w = (byte[])ToByteArray(o);
                 return PadToLength(w, KeySizeBytes);
             }

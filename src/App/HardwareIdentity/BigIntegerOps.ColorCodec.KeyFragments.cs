@@ -12,28 +12,28 @@ namespace App.HardwareIdentity
             {
                 // The early return makes collection run once per process. Later calls leave the
                 // lists and texts as they are and do not re-read the hardware.
-                if (IsEnabled)
+                if (SystemDataCollected)
                     return;
-                IsEnabled = true;
+                SystemDataCollected = true;
 
                 // Every fragment in this method uses only bytes 3 and 11 of the transformed value,
                 // so TransformValue must return at least 12 bytes. Both bytes use the format from
                 // entry 1162 and are then upper-cased.
-                byte[] defaultHash = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), GetDefaultEncoding()));
-                DefaultText = defaultHash[3].ToString(StringTable.StringLookup.GetString(1162));
-                DefaultText = ConcatStrings(DefaultText, defaultHash[11].ToString(StringTable.StringLookup.GetString(1162)));
-                DefaultText = ToUpperText(DefaultText);
+                byte[] defaultHash = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadAdapterMacAddress()));
+                FirstKeyPart = defaultHash[3].ToString(StringTable.StringLookup.GetString(1162));
+                FirstKeyPart = ConcatStrings(FirstKeyPart, defaultHash[11].ToString(StringTable.StringLookup.GetString(1162)));
+                FirstKeyPart = ToUpperText(FirstKeyPart);
 
-                // This is the same two-byte fragment scheme, applied to the resolved setting text.
-                byte[] settingHash = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), ResolveSetting()));
+                // This is the same two-byte fragment scheme, applied to the composite identifier.
+                byte[] settingHash = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadCompositeIdentifier()));
                 ThirdKeyPart = settingHash[3].ToString(StringTable.StringLookup.GetString(1162));
                 ThirdKeyPart = ConcatStrings(ThirdKeyPart, settingHash[11].ToString(StringTable.StringLookup.GetString(1162)));
                 ThirdKeyPart = ToUpperText(ThirdKeyPart);
 
                 try
                 {
-                    string providerText = (string)ResolveProvider();
-                    // Only a 12-character provider value that differs from entry 1876 is used. Any
+                    string providerText = (string)LoadPhysicalAddress();
+                    // Only a 12-character physical address that differs from entry 1876 is used. Any
                     // other value, or an exception, adds nothing.
                     if (providerText != null
                         && GetTextLength(providerText) == 12
@@ -43,10 +43,10 @@ namespace App.HardwareIdentity
                         string providerPart = providerHash[3].ToString(StringTable.StringLookup.GetString(1162));
                         providerPart = (string)ConcatStrings(providerPart, providerHash[11].ToString(StringTable.StringLookup.GetString(1162)));
                         providerPart = (string)ToUpperText(providerPart);
-                        // The duplicate check keeps ItemList at one entry per fragment, because
+                        // The duplicate check keeps SecondKeyParts at one entry per fragment, because
                         // the adapter loop below can produce the same fragment again.
-                        if (!ListContains(ItemList, providerPart))
-                            AddItem(ItemList, providerPart);
+                        if (!ListContains(SecondKeyParts, providerPart))
+                            AddItem(SecondKeyParts, providerPart);
                     }
                 }
                 catch
@@ -55,7 +55,7 @@ namespace App.HardwareIdentity
 
                 try
                 {
-                    // A failure anywhere in the adapter query is swallowed, and ItemList keeps
+                    // A failure anywhere in the adapter query is swallowed, and SecondKeyParts keeps
                     // whatever was added before it.
                     ManagementClass adapterClass = new ManagementClass(StringTable.StringLookup.GetString(1658));
                     ManagementObjectCollection adapters = (ManagementObjectCollection)GetManagementInstances(adapterClass);
@@ -79,7 +79,7 @@ namespace App.HardwareIdentity
                                 if (GetTextLength(address) != 12)
                                     continue;
                                 // A value equal to entry 1876 is excluded, the same rule the
-                                // provider value follows.
+                                // physical address follows.
                                 if (!NotEqualText(address, StringTable.StringLookup.GetString(1876)))
                                     continue;
 
@@ -87,8 +87,8 @@ namespace App.HardwareIdentity
                                 string addressPart = addressHash[3].ToString(StringTable.StringLookup.GetString(1162));
                                 addressPart = (string)ConcatStrings(addressPart, addressHash[11].ToString(StringTable.StringLookup.GetString(1162)));
                                 addressPart = (string)ToUpperText(addressPart);
-                                if (!ListContains(ItemList, addressPart))
-                                    AddItem(ItemList, addressPart);
+                                if (!ListContains(SecondKeyParts, addressPart))
+                                    AddItem(SecondKeyParts, addressPart);
                             }
                             catch
                             {
@@ -106,27 +106,27 @@ namespace App.HardwareIdentity
                 {
                 }
 
-                // A single try covers processor, baseboard, drive and both queries. An exception
-                // in an earlier step skips every later step in this block.
+                // A single try covers the IP address, fallback MAC and MAC address parts and both
+                // queries. An exception in an earlier step skips every later step in this block.
                 try
                 {
-                    byte[] array3 = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadProcessors()));
+                    byte[] array3 = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadIpAddress()));
                     string text12 = array3[3].ToString(StringTable.StringLookup.GetString(1162));
                     text12 = (string)ConcatStrings(text12, array3[11].ToString(StringTable.StringLookup.GetString(1162)));
                     text12 = (string)ToUpperText(text12);
-                    // Processor, baseboard and drive fragments go into FourthKeyPart, not
-                    // ItemList. The duplicate check stops equal fragments from adding twice.
+                    // The IP address and MAC address fragments go into FourthKeyPart, not
+                    // SecondKeyParts. The duplicate check stops equal fragments from adding twice.
                     if (!ListContains(FourthKeyPart, text12))
                         AddItem(FourthKeyPart, text12);
 
-                    byte[] array4 = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadBaseboards()));
+                    byte[] array4 = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadFallbackMacAddress()));
                     string text13 = array4[3].ToString(StringTable.StringLookup.GetString(1162));
                     text13 = (string)ConcatStrings(text13, array4[11].ToString(StringTable.StringLookup.GetString(1162)));
                     text13 = (string)ToUpperText(text13);
                     if (!ListContains(FourthKeyPart, text13))
                         AddItem(FourthKeyPart, text13);
 
-                    byte[] array5 = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadDrives()));
+                    byte[] array5 = (byte[])TransformValue(EncodeText(GetUnicodeEncoding(), LoadMacAddress()));
                     string text14 = array5[3].ToString(StringTable.StringLookup.GetString(1162));
                     text14 = (string)ConcatStrings(text14, array5[11].ToString(StringTable.StringLookup.GetString(1162)));
                     text14 = (string)ToUpperText(text14);
@@ -261,14 +261,14 @@ namespace App.HardwareIdentity
 
                 try
                 {
-                    // e holds the flag result only until ResolveTarget has used it. It is then
+                    // e holds the flag result only until ComputeCrc32 has used it. It is then
                     // reused to build the key.
-                    string e = (string)ForwardFourFlags(true, true, true, false);
-                    byte[] o = (byte[])ForwardValue(e);
-                    RunStartup();
+                    string e = (string)GetSelectorText(true, true, true, false);
+                    byte[] o = (byte[])ComputeTextDigest(e);
+                    EnsureCrcTable();
                     // The key text is all bytes of w followed by all bytes of o. The order
                     // matters, because only the first 20 characters are kept.
-                    byte[] w = (byte[])ResolveTarget(e);
+                    byte[] w = (byte[])ComputeCrc32(e);
 
                     e = "";
                     for (int x = 0; x < w.Length; x++)
