@@ -203,8 +203,8 @@ namespace App.HardwareIdentity
 			BigIntegerOps ops = new BigIntegerOps();
 			// Encryption calls the same transform with the same flag as DecryptToText and differs
 			// only in not forwarding the result.
-			byte[] array2 = (byte[])RunThirdTransform(ops, memoryStream, key, true);
-			return (string)BytesToString(array2);
+			byte[] result = (byte[])RunThirdTransform(ops, memoryStream, key, true);
+			return (string)BytesToString(result);
 		}
 	}
 }

@@ -130,7 +130,7 @@ namespace App.HardwareIdentity
 				{
 					return "";
 				}
-				// The result is lookup string, commentChar, lookup string, text, joined in that
+				// The result is lookup string, comment character, lookup string, text, joined in that
 				// order.
 				object[] obj = new object[4];
 				obj[0] = StringTable.StringLookup.GetString(576);

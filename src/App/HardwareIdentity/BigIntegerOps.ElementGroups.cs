@@ -525,8 +525,8 @@ namespace App.HardwareIdentity
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public void WriteNamedValue(string name, string value)
 			{
-				// Unlike the header and attribute writers, these methods call ThrowIfNoHeader instead
-				// of the disposed check.
+				// Unlike the header and attribute writers, these methods also require a section
+				// header to have been written.
 				ThrowIfNoHeader();
 				// The line is built as the name, the same spacer text on both sides of the
 				// key/value separator character, and then the escaped value.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Robotics.Tests
 {
-    // Licence documents (issue 7). The hidden bracket and spacer strings are placeholders here, so a
+    // Licence documents. The hidden bracket and spacer strings are placeholders here, so a
     // document saved by the library is one line that the reader skips; the read-back tests use
     // documents in the reader's own form ("[group]" and "key=value" lines).
     public class LicenceTests : IDisposable
